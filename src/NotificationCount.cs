@@ -1,0 +1,41 @@
+using TMPro;
+using UnityEngine;
+
+namespace ZenroLio
+{
+	public class NotificationCount : MonoBehaviour
+	{
+		public GameObject background;
+		public TextMeshProUGUI countText;
+		private int lastUnread;
+
+		void Start()
+		{
+			background.SetActive(false);
+			countText.gameObject.SetActive(false);
+		}
+
+		void Update()
+		{
+			if (NotificationManager.instance == null) return;
+
+			if (NotificationManager.instance.UnreadCount == lastUnread) return;
+			
+			lastUnread = NotificationManager.instance.UnreadCount;
+			// The badge shows at most 99; above that, lastUnread stays at 99, so the check above
+			// returns early until the count changes.
+			if (lastUnread > 99) lastUnread = 99;
+			if (lastUnread > 0)
+			{
+				background.SetActive(true);
+				countText.gameObject.SetActive(true);
+				countText.text = lastUnread.ToString();
+			}
+			else
+			{
+				background.SetActive(false);
+				countText.gameObject.SetActive(false);
+			}
+		}
+	}
+}

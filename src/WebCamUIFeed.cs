@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ZenroLio
+{
+	[RequireComponent(typeof(RawImage))]
+	public class WebCamUIFeed : MonoBehaviour
+	{
+		RawImage rawimage;
+		WebCamTexture webcamTexture;
+
+		/// <summary>
+		/// The texture is created here but is only started by Activate and stopped by Deactivate.
+		/// </summary>
+		void Awake()
+		{
+			rawimage = GetComponent<RawImage>();
+			// Uses the default device, since no device name is given.
+			webcamTexture = new WebCamTexture();
+		}
+
+		public void Activate()
+		{
+			webcamTexture.Play();
+		}
+
+		public void Deactivate()
+		{
+			webcamTexture.Stop();
+		}
+	}
+}
