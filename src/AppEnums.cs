@@ -13,15 +13,6 @@ namespace ZenroLio
         SOLNONOR
     }
 
-    public enum NavMethod
-    {
-        ShowOnBack,
-        HideOnBack,
-        Show,
-        Hide,
-        None
-    }
-
     public enum ServerStatus
     {
         Live,
@@ -68,4 +59,16 @@ namespace ZenroLio
     }
 
 
+}
+
+namespace Dorromex.Messaging
+{
+    public enum NavMethod
+    {
+        ShowOnBack,
+        HideOnBack,
+        Show,
+        Hide,
+        None
+    }
 }

@@ -608,7 +608,7 @@ namespace ZenroLio
         {
             List<string> optionList = new List<string>();
 
-            for (int i = 0; i < deckVO.cards.Length; i++)
+            for (int i = 0; i < deckVO.cards.Count; i++)
             {
                 var card = deckVO.cards[i];
                 

@@ -242,9 +242,9 @@ namespace ZenroLio
 
         public void OnPlayOtherPack()
         {
-            // Swaps between the two brands; any other brand value becomes BRATAVIK. The swap
+            // Swaps between the two brands; any other brand value becomes JAGUAR. The swap
             // happens before OnPlayAgain so the new game uses the other pack.
-            PlayerModel.brand = PlayerModel.brand == Brand.BRATAVIK ? Brand.SYLEZA : Brand.BRATAVIK;
+            PlayerModel.brand = PlayerModel.brand == Brand.JAGUAR ? Brand.SOLNONOR : Brand.JAGUAR;
             OnPlayAgain();
         }
 

@@ -120,7 +120,7 @@ namespace ZenroLio{
         void StartRevCounterAnimation() {
             // Only the current brand's counter is animated. The other brand's image keeps whatever
             // fill it had.
-            Image revCounterForeground = PlayerModel.brand == Brand.Jaguar ? jaguarRevCounterForeground : solnoNorRevCounterForeground;
+            Image revCounterForeground = PlayerModel.brand == Brand.JAGUAR ? jaguarRevCounterForeground : solnoNorRevCounterForeground;
             Sequence beginSequence = DOTween.Sequence();
             DOSetter<float> setter;
             setter = (x) => revCounterForeground.fillAmount = x;

@@ -75,7 +75,7 @@ namespace ZenroLio {
 
     protected virtual void LoadCardJSON() {
       // Only Jaguar chooses its own file; any other brand loads the other data.
-      string path = Resources.Load<TextAsset>( PlayerModel.brand == CarBrand.Jaguar ? "Data/jaguarCardData" : "Data/solnoNorCardData" ).text;
+      string path = Resources.Load<TextAsset>( PlayerModel.brand == Brand.JAGUAR ? "Data/jaguarCardData" : "Data/solnoNorCardData" ).text;
       deckVO = JsonUtility.FromJson<DeckVO>( path );
       RemoveLockedCardsFromDeckVO( deckVO );
     }

@@ -144,7 +144,7 @@ namespace ZenroLio
 			logos.gameObject.SetActive (false);
 
 			videoPlayer.Play ();
-			bool claimPackAvailable = PlayerModel.claimPackAvailable;
+			bool claimPackAvailable = PlayerModel.claimPackAvailable == 1;
 
 			StartCoroutine (BeginAnimation ());
 		}

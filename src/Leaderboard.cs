@@ -10,18 +10,6 @@ using System.Globalization;
 namespace ZenroLio
 {
 	/// <summary>
-	/// The numeric values are the day order. LeaderboardUI checks Sunday first and works back to
-	/// Thursday.
-	/// </summary>
-	public enum LeaderboardDay
-	{
-		THURSDAY = 0,
-		FRIDAY = 1,
-		SATURDAY = 2,
-		SUNDAY = 3
-	};
-
-	/// <summary>
 	/// One day's leaderboard. It caches the last server response and counts down from when that
 	/// response was requested.
 	/// </summary>

@@ -189,7 +189,7 @@ namespace ZenroLio {
 		}
 
 		private void AnimateRevCounter() {
-			Image revCounterForeground = PlayerModel.brand == Brand.jaguar ? jaguarRevCounterForeground : solnoNorRevCounterForeground;
+			Image revCounterForeground = PlayerModel.brand == Brand.JAGUAR ? jaguarRevCounterForeground : solnoNorRevCounterForeground;
 
 			// The sequence loops forever and is never killed here, so each StartLooking, including
 			// Invite Again, adds another looping tween on the same image.

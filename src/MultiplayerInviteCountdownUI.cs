@@ -265,7 +265,7 @@ namespace ZenroLio
                             // under the other player's brand.
                             PlayerModel.forcedBrandChange = true;
                             PlayerModel.previousBrand = PlayerModel.brand;
-                            PlayerModel.brand = (MultiplayerModel.game.gameData.brand == "jaguar") ? Brand.Jaguar : Brand.SolnoNor;
+                            PlayerModel.brand = (MultiplayerModel.game.gameData.brand == "jaguar") ? Brand.JAGUAR : Brand.SOLNONOR;
                             timerRunning = false;
                             CancelInvoke();
                             OnNavigation(NavMethod.Hide);
@@ -335,7 +335,7 @@ namespace ZenroLio
         {
             MPGameDataVO gameData = new MPGameDataVO();
 
-            gameData.brand = (PlayerModel.brand == Brand.Jaguar) ? "jaguar" : "solnonor";
+            gameData.brand = (PlayerModel.brand == Brand.JAGUAR) ? "jaguar" : "solnonor";
             DeckVO deckVO = JsonUtility.FromJson<DeckVO>(Resources.Load<TextAsset>((gameData.brand == "jaguar") ? "Data/jaguarCardData" : "Data/solnoNorCardData").text);
             RemoveLockedCardsFromDeckVO(deckVO);
 
@@ -435,7 +435,7 @@ namespace ZenroLio
         /// </summary>
         void AnimateRevCounter()
         {
-            Image revCounterForeground = (PlayerModel.brand == Brand.Jaguar) ? jaguarRevCounterForeground : solnoNorRevCounterForeground;
+            Image revCounterForeground = (PlayerModel.brand == Brand.JAGUAR) ? jaguarRevCounterForeground : solnoNorRevCounterForeground;
 
             Sequence seq = DOTween.Sequence();
             TweenerCore<float, float, FloatOptions> tween = null;

@@ -8,7 +8,6 @@ using Dorromex.Messaging;
 using UnityEngine.Events;
 using Audio;
 using TMPro;
-using Service;
 using DG.Tweening;
 
 namespace ZenroLio

@@ -7,7 +7,6 @@ using Dorromex.Mobile;
 using Dorromex.Messaging;
 using UnityEngine.Events;
 using Audio;
-using Service;
 using TMPro;
 
 namespace ZenroLio

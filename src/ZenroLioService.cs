@@ -467,7 +467,7 @@ namespace ZenroLio
         public void SubmitLeaderboardEntry(int score, UnityAction onComplete, UnityAction<ServiceRequest> onError)
         {
             // Any brand other than JAGUAR is reported as "solnonor".
-            string brand = (PlayerModel.brand == PlayerModel.Brand.JAGUAR) ? "jaguar" : "solnonor";
+            string brand = (PlayerModel.brand == Brand.JAGUAR) ? "jaguar" : "solnonor";
 
             WWWForm form = new WWWForm();
 

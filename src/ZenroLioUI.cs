@@ -140,7 +140,7 @@ namespace ZenroLio
                 foreach (TextMeshProUGUI tmp in p1NameTexts)
                     tmp.text = "YOU";
                 foreach (TextMeshProUGUI tmp in p2NameTexts)
-                    tmp.text = PlayerModel.brand == BrandModel.BrandEnum.Jaguar ? "STRATA" : "HILL RANGER";
+                    tmp.text = PlayerModel.brand == Brand.JAGUAR ? "STRATA" : "HILL RANGER";
             }
         }
 
@@ -263,7 +263,7 @@ namespace ZenroLio
             p2Deck.selected.AddListenerOnce((stat) => Selected(p2Deck, p1Deck, stat));
 
             string userUsername = "YOU";
-            string opponentUsername = PlayerModel.brand == BrandModel.BrandEnum.Jaguar ? "STRATA" : "HILL RANGER";
+            string opponentUsername = PlayerModel.brand == Brand.JAGUAR ? "STRATA" : "HILL RANGER";
 
             if (FindObjectOfType<ZenroLioGame>().gameState.GetGameStateString() == "MultiplayerMode")
                 opponentUsername = MultiplayerModel.game.users[0].username == PlayerModel.userDetails.username ? MultiplayerModel.game.users[1].username : MultiplayerModel.game.users[0].username;
@@ -353,7 +353,7 @@ namespace ZenroLio
             Card3D p1Card = p1Deck.TopCard();
             Card3D p2Card = p2Deck.TopCard();
 
-            Color32 selectHightlight = PlayerModel.brand == BrandModel.BrandEnum.Jaguar ? new Color32(159, 27, 50, 255) : new Color32(1, 90, 44, 255);
+            Color32 selectHightlight = PlayerModel.brand == Brand.JAGUAR ? new Color32(159, 27, 50, 255) : new Color32(1, 90, 44, 255);
             Color32 oppHightlight = new Color32(129, 129, 129, 255);
             p2Card.HighlightStat(stat, oppHightlight);
             p1Card.HighlightStat(stat, selectHightlight);
