@@ -245,9 +245,11 @@ namespace ZenroLio
                 OnBackConfirm();
         }
 
+        /// <summary>
+        /// The winner is known a few steps before HandleGameOver navigates, so nothing moves here.
+        /// </summary>
         void OnWinner(Player player)
         {
-            EventManager.TriggerEvent<NavMethod>("Home", NavMethod.Show);
         }
 
         /// <summary>

@@ -1,0 +1,80 @@
+using DigitalRubyShared;
+using UnityEngine;
+using ZenroLio;
+
+namespace ZenroLio.Example
+{
+    /// <summary>
+    /// The host's part: the scene Unity would load, holding Main and the objects the game finds
+    /// with FindObjectOfType. Objects are built inactive, as a loading scene is, then woken.
+    /// </summary>
+    public static class Scene
+    {
+        public static void Build(string serverUrl)
+        {
+            ServiceModel.Instance.url = serverUrl;
+
+            var background = Add("InGameBackground", typeof(InGameBackground));
+            Host.Wire(background);
+
+            var pool = Add("CardPool", typeof(CanvasGroup), typeof(CardPool));
+            // Spare cards wait off camera: the pool is see-through, so only dealt cards show.
+            pool.GetComponent<CanvasGroup>().alpha = 0;
+            pool.GetComponent<CardPool>().cardPrefab = Resources.Load<GameObject>("Prefabs/Elements/Card");
+            pool.GetComponent<CardPool>().totalCards = 30;
+
+            var camera = Add("Main Camera", typeof(Camera), typeof(GameCamera3D));
+            camera.tag = "MainCamera";
+
+            var objects = new[]
+            {
+                camera,
+                Add("ZenroLioService", typeof(ZenroLioService)),
+                Add("AudioManager", typeof(AudioSource), typeof(AudioManager)),
+                Add("ZenroLioGame", typeof(ZenroLioGame)),
+                Add("DeckCameraControl", typeof(DeckCameraControl)),
+                Deck(0), Deck(1), Deck(-1),
+                pool,
+                background,
+                Add("BackgroundPlane", typeof(BackgroundPlane)),
+                Add("NotificationManager", typeof(NotificationManager)),
+                Add("UserRegistration", typeof(UserRegistration)),
+                Add("UserLogin", typeof(UserLogin)),
+                Add("FacebookService", typeof(FacebookService)),
+                Add("FingersScript", typeof(FingersScript)),
+            };
+
+            var canvas = Add("Canvas", typeof(Canvas), typeof(Main));
+            var main = canvas.GetComponent<Main>();
+            main.menusSafeZone = new GameObject("MenusSafeZone");
+            main.menusSafeZone.transform.SetParent(canvas.transform, false);
+            main.overlaysSafeZone = new GameObject("OverlaysSafeZone");
+            main.overlaysSafeZone.transform.SetParent(canvas.transform, false);
+
+            // Woken before the canvas, so Main.Awake finds the service when it builds the menus.
+            foreach (var go in objects)
+            {
+                go.SetActive(true);
+            }
+            canvas.SetActive(true);
+        }
+
+        static GameObject Add(string name, params System.Type[] components)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            foreach (var type in components)
+            {
+                go.AddComponent(type);
+            }
+            return go;
+        }
+
+        static GameObject Deck(int playerNum)
+        {
+            var go = Add("CardDeck3D " + playerNum, typeof(CardDeck3D));
+            go.GetComponent<CardDeck3D>().playerNum = playerNum;
+            return go;
+        }
+    }
+}
