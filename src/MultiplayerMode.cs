@@ -28,7 +28,7 @@ namespace ZenroLio {
     bool opponentToPlay;
     bool polling;
     /// <summary>
-    /// True once the game is over on the server, so EndGame is sent at most once.
+    /// True once this device has sent EndGame, so it is sent at most once.
     /// </summary>
     bool matchOver;
 
@@ -147,7 +147,6 @@ namespace ZenroLio {
       }
 
       if( response.game.gameStatus == "game_over" ) {
-        matchOver = true;
         StopPolling();
         EventManager.TriggerEvent<MultiplayerMatchEvent>( "PrematureMatchEnd",new MultiplayerMatchEvent() );
         return;

@@ -90,13 +90,13 @@ namespace ZenroLio
         }
 
         /// <summary>
-        /// Back jumps to Home rather than the invite screen, and the created game is left open on
-        /// the server.
+        /// Back jumps to Home rather than the invite screen, and ends the created game.
         /// </summary>
         void OnBack()
         {
             AudioManager.instance.PlaySfx("zapsplat_warfare_knife_swish_air_slash_movement_004");
             CancelInvoke();
+            EndGame();
             OnNavigation(NavMethod.HideOnBack);
             EventManager.TriggerEvent<NavMethod>("Home", NavMethod.ShowOnBack);
         }

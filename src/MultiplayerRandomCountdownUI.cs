@@ -50,10 +50,10 @@ namespace ZenroLio
             
             androidBackBtn.pressed.AddListenerOnce(OnBackBtn);
 
-            // Both brand labels show users[0], so users must hold at least one entry before the
-            // screen is shown.
-            jaguarOpponentNameText.text = MultiplayerModel.game.users[0].username;
-            solnoNorOpponentNameText.text = MultiplayerModel.game.users[0].username;
+            // The opponent is whichever of the two users is not the signed-in player.
+            string opponentUsername = MultiplayerModel.game.users[0].username == PlayerModel.userDetails.username ? MultiplayerModel.game.users[1].username : MultiplayerModel.game.users[0].username;
+            jaguarOpponentNameText.text = opponentUsername;
+            solnoNorOpponentNameText.text = opponentUsername;
 
             countdownTimer = MAX_COUNTDOWN_TIME;
             timerRunning = true;
