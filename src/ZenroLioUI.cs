@@ -428,10 +428,11 @@ namespace ZenroLio
             foreach (TextMeshProUGUI tmp in p2StatContainer.GetComponentsInChildren<TextMeshProUGUI>())
                 tmp.text = p2Card.lastSelectedValue.value.text;
 
-            // On a draw, each player's top card goes into the shared pile. The pile is claimed by
-            // the next round's winner, or passed to the loser under the burn rule.
-            drawCards.WinCard(p1Deck, true);
-            drawCards.WinCard(p2Deck, true);
+            // On a draw, each player's top card goes under the shared pile, the selecting
+            // player's first, as GameState adds them. The pile is claimed by the next round's
+            // winner, or passed to the loser under the burn rule.
+            drawCards.WinCard(selected, false);
+            drawCards.WinCard(opponent, false);
             // These delays match HandleWinner. The banner shows for 3.3s, and the camera and card
             // steps follow in the same order.
             float delay = 3.1f + 0.2f;
