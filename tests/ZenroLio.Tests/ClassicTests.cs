@@ -54,14 +54,15 @@ namespace ZenroLio.Tests
         /// <summary>0-60 MPH is won by the lower time, the other stats by the higher value; N/A loses.</summary>
         static bool Wins(int stat, string mine, string theirs)
         {
-            float a = mine == "N/A" ? 0 : float.Parse(mine), b = theirs == "N/A" ? 0 : float.Parse(theirs);
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+            float a = mine == "N/A" ? 0 : float.Parse(mine, invariant), b = theirs == "N/A" ? 0 : float.Parse(theirs, invariant);
             return a != 0 && (b == 0 || (stat == 0 ? a < b : a > b));
         }
 
         /// <summary>
         /// Plays rounds until the end screen: on its turns the player clicks a stat on its top
-        /// card, the computer picks on its own. Each round's banner is checked against the values it shows (0-60 MPH
-        /// is won by the lower time, the other stats by the higher value, N/A loses) and the counts.
+        /// card, the computer picks on its own. Each round's banner is checked against the values
+        /// it shows and the counts.
         /// </summary>
         static (int p1, int p2) PlayToTheEnd(GameClient game, bool burnRule)
         {
@@ -248,6 +249,8 @@ namespace ZenroLio.Tests
             Assert.Contains("text title: GET READY", begin);
             Assert.Contains("text player2: STRATA", begin);
             Assert.Contains("text p1TurnTextContainer: YOUR TURN", begin);
+            // Face-down cards are not listed: only the top cards' stats.
+            Assert.InRange(Regex.Matches(game.Wait(3).Screen, "button stat:").Count, 5, 10);
 
             var (p1, p2) = PlayToTheEnd(game, false);
             string end = game.Screen;
