@@ -41,8 +41,9 @@ namespace GameServer {
     public string Password;
     /// <summary>Every profile field the client sent (email, firstname, tutorialComplete, contactType...), and username.</summary>
     public Dictionary<string, string> Details = new Dictionary<string, string>();
-    /// <summary>Push topic → enabled (users.setUserNotification).</summary>
-    public Dictionary<string, int> Topics = new Dictionary<string, int>();
+    /// <summary>Push topic → enabled (users.setUserNotification); a new user has the five topics on.</summary>
+    public Dictionary<string, int> Topics = new Dictionary<string, int> {
+      ["invitation_received"] = 1, ["invitation_accepted"] = 1, ["pack_availability"] = 1, ["newest_offers"] = 1, ["our_festivals"] = 1 };
     public List<QRCode> QRCodes = new List<QRCode>();
     public string AndroidToken, IOSToken;
 
