@@ -26,14 +26,19 @@ namespace ZenroLio.Example
             var camera = Add("Main Camera", typeof(Camera), typeof(GameCamera3D));
             camera.tag = "MainCamera";
 
+            // The camera rides on the rig that frames the decks.
+            var rig = Add("DeckCameraControl", typeof(DeckCameraControl));
+            camera.transform.SetParent(rig.transform, false);
+
             var objects = new[]
             {
                 camera,
                 Add("ZenroLioService", typeof(ZenroLioService)),
                 Add("AudioManager", typeof(AudioSource), typeof(AudioManager)),
                 Add("ZenroLioGame", typeof(ZenroLioGame)),
-                Add("DeckCameraControl", typeof(DeckCameraControl)),
-                Deck(0), Deck(1), Deck(-1),
+                rig,
+                // Each player's deck where the match screen's camera frames that side (x -68 and 264).
+                Deck(0, -68), Deck(1, 264), Deck(-1, 0),
                 pool,
                 background,
                 Add("BackgroundPlane", typeof(BackgroundPlane)),
@@ -70,9 +75,10 @@ namespace ZenroLio.Example
             return go;
         }
 
-        static GameObject Deck(int playerNum)
+        static GameObject Deck(int playerNum, float x)
         {
             var go = Add("CardDeck3D " + playerNum, typeof(CardDeck3D));
+            go.transform.localPosition = new Vector3(x, 0, 0);
             go.GetComponent<CardDeck3D>().playerNum = playerNum;
             return go;
         }

@@ -256,8 +256,14 @@ namespace UnityEngine
             return sb.ToString();
         }
 
+        static List<Canvas> drawnWorld;
+
         static List<Item> Items()
         {
+            // World-space canvases (the cards) are drawn by the main camera: one is seen when it is in
+            // the camera's view and not under an opaque one sorted in front of it.
+            drawnWorld = objects.Where(g => !g.dead && g.activeInHierarchy).Select(g => g.GetComponent<Canvas>())
+                .Where(c => c != null && c.enabled && c.renderMode == RenderMode.WorldSpace && Drawn(c)).ToList();
             var items = new List<Item>();
             foreach (var go in objects.ToArray())
                 if (!go.dead && go.transform.parentT == null) Walk(go, true, false, items);
@@ -275,6 +281,8 @@ namespace UnityEngine
             }
             var canvas = go.GetComponent<Canvas>();
             if (canvas != null && !canvas.enabled) return;
+            if (canvas != null && canvas.renderMode == RenderMode.WorldSpace
+                && (!drawnWorld.Contains(canvas) || drawnWorld.Any(o => Covers(o, canvas)))) return;
 
             Component c;
             string line = null;
@@ -306,6 +314,31 @@ namespace UnityEngine
                 items.Add(new Item { go = go, c = off ? null : c, line = off ? line + " (disabled)" : line });
             }
             foreach (var child in go.transform.children.ToArray()) Walk(child.go, interactable, inButton, items);
+        }
+
+        /// <summary>Not see-through (no CanvasGroup at alpha 0 above it) and inside the main camera's
+        /// view (a 9:16 frustum looking along +z; rotation is not modelled).</summary>
+        static bool Drawn(Canvas c)
+        {
+            for (var t = c.transform; t != null; t = t.parentT)
+            {
+                var group = t.go.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled && group.alpha <= 0f) return false;
+            }
+            var camera = Camera.main;
+            if (camera == null) return true;
+            var d = c.transform.position - camera.transform.position;
+            var size = ((RectTransform)c.transform).sizeDelta;
+            float halfHeight = d.z * (float)Math.Tan(camera.fieldOfView * Math.PI / 360);
+            return d.z > 0f && Math.Abs(d.x) < halfHeight * camera.aspect + size.x / 2 && Math.Abs(d.y) < halfHeight + size.y / 2;
+        }
+
+        /// <summary>An opaque world canvas sorted in front hides one whose centre it covers.</summary>
+        static bool Covers(Canvas front, Canvas c)
+        {
+            var d = c.transform.position - front.transform.position;
+            var size = ((RectTransform)front.transform).sizeDelta;
+            return front.sortingOrder > c.sortingOrder && Math.Abs(d.x) < size.x / 2 && Math.Abs(d.y) < size.y / 2;
         }
 
         static string Flat(string s) { return (s ?? "").Replace("\r", "").Replace('\n', ' '); }

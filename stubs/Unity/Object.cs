@@ -393,6 +393,7 @@ namespace UnityEngine
         }
 
         public Vector2 offsetMax { get; set; }
+        public Vector2 sizeDelta { get; set; }
     }
 
     public class ScriptableObject : Object

@@ -277,8 +277,11 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position) { return new Ray(transform.position, transform.forward); }
     }
 
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
     public class Canvas : Behaviour
     {
+        public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
         public Camera worldCamera { get; set; }
     }
