@@ -26,9 +26,8 @@ namespace ZenroLio
         {
             for (var i = 0; i < images.Count; i++)
             {
-                // Every bar gets the same colour. A score outside 0–3 throws
-                // ArgumentOutOfRangeException.
-                images[i].color = colors[score];
+                // Every bar gets the same colour; the top score of 4 shares green with 3.
+                images[i].color = colors[System.Math.Min(score, colors.Count - 1)];
             }
         }
     }
