@@ -229,6 +229,9 @@ namespace GameServer {
       if (State.ByEmail(f["email"] ?? "") != null) {
         return Fail("2");
       }
+      if (f["passwordconfirm"] != f["password"]) {
+        return Fail("4");
+      }
       User user = new User { Id = State.Users.Count + 1, Password = f["password"] ?? "" };
       Copy(user, f);
       // The server makes the username: the first name's letters and digits and a number.
