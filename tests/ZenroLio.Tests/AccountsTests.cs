@@ -215,6 +215,7 @@ namespace ZenroLio.Tests
             var first = LoggedIn(server, "Ann1", "Secret12");
 
             var again = new GameClient(server.Url, first.Prefs).Wait(2);
+            Assert.Contains("button skipBtn: SKIP", again.Screen);
             again.Do("click skipBtn");
             again.Do("click settingsBtn");
             Assert.Contains("button usernameBtn: Ann1", again.Screen);
