@@ -254,8 +254,9 @@ namespace ZenroLio.Tests
 
             var (p1, p2) = PlayToTheEnd(game, false);
             string end = game.Screen;
-            Assert.True(p1 == 10 && p2 == 0 || p1 == 0 && p2 == 10, p1 + " vs " + p2);
-            Assert.Contains(p1 == 10 ? "text wonLabel: YOU WON!" : "text lostLabel: YOU LOST", end);
+            // The game ends when one side has no cards left (a last draw may leave two on the pile).
+            Assert.True((p1 == 0) != (p2 == 0) && p1 + p2 >= 8, p1 + " vs " + p2);
+            Assert.Contains(p2 == 0 ? "text wonLabel: YOU WON!" : "text lostLabel: YOU LOST", end);
 
             game.Do("click backBtn");
             Assert.Contains("CHOOSE YOUR PACK", game.Wait(1).Screen);
