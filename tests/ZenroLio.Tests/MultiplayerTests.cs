@@ -105,11 +105,11 @@ namespace ZenroLio.Tests
         }
 
         /// <summary>
-        /// Between rounds: the turn shown, no round result, the top cards' stats showing.
+        /// Between rounds: no round result, the camera on the top card of the player whose turn it is.
         /// </summary>
         static bool Ready(string screen)
         {
-            return screen.Contains("title: MATCH") && !screen.Contains("Status") && screen.Contains("button stat");
+            return screen.Contains("title: MATCH") && !screen.Contains("Status") && Texts(screen, "model").Length == 1;
         }
 
         /// <summary>
@@ -134,12 +134,14 @@ namespace ZenroLio.Tests
         {
             for (int i = 0; i < 400 && (a.Screen.Contains("title: MATCH") || b.Screen.Contains("title: MATCH")); i++)
             {
-                Run(1, a, b);
                 string sa = a.Screen, sb = b.Screen;
-                // Both between rounds, each showing the other's turn.
-                if (Ready(sa) && Ready(sb) && MyTurn(sa) != MyTurn(sb))
+                Run(1, a, b);
+                // Both between rounds, each showing the other's turn, and still so a second later.
+                if (Ready(sa) && Ready(sb) && MyTurn(sa) != MyTurn(sb) && sa == a.Screen && sb == b.Screen)
                 {
                     Assert.Equal(Counts(sa), Swap(Counts(sb)));
+                    // Both show the top card of the player whose turn it is.
+                    Assert.Equal(Texts(sa, "model"), Texts(sb, "model"));
                     eachRound?.Invoke(sa, sb);
                     (MyTurn(sa) ? a : b).Do("click stat");
                     // The other screen plays the same choice to the same result.
@@ -204,12 +206,12 @@ namespace ZenroLio.Tests
             Assert.Equal("jaguar", (string)data["brand"]);
             Assert.Equal(5, (int)data["handSize"]);
             Assert.True((bool)data["burnRule"]);
-            // Card i of the dealer's order goes to users[i % 2]: A's top card is the first, B's the second.
+            // Card i of the dealer's order goes to users[i % 2], so A's top card, the one both
+            // screens show, is the first.
             var cards = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Data/jaguarCardData.json")))["cards"].AsArray();
-            int[] ids = ((string)data["cardIds"]).Split(',').Select(int.Parse).ToArray();
-            string[] firstTwo = { ((string)cards[ids[0]]["model"]).ToUpperInvariant(), ((string)cards[ids[1]]["model"]).ToUpperInvariant() };
-            Assert.Equal(firstTwo, Texts(sa, "model"));
-            Assert.Equal(Swap(firstTwo), Texts(sb, "model"));
+            int first = int.Parse(((string)data["cardIds"]).Split(',')[0]);
+            Assert.Equal(new[] { ((string)cards[first]["model"]).ToUpperInvariant() }, Texts(sa, "model"));
+            Assert.Equal(Texts(sa, "model"), Texts(sb, "model"));
             // B plays under the game's brand.
             Assert.Contains("SPORTS CAR DNA", sb);
         }
