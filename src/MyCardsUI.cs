@@ -289,7 +289,7 @@ namespace ZenroLio
 
         public void AddListeners()
         {
-			BarsUI.instance.Show("MyCards", new Dictionary<string, object> { { "isDualBrand", true }, { "allCardsDisables", true } }, OnBack);
+			BarsUI.instance.Show("MyCards", new Dictionary<string, object> { { "isDualBrand", true }, { "allCardsDisabled", true } }, OnBack);
 
             androidBackBtn.pressed.AddListenerOnce(OnBack);
 
