@@ -149,7 +149,7 @@ namespace GameServer {
           me.Details["claimedPack"] = "1";
           return Ok(new JsonObject { ["user"] = UserJson(me) });
         case "leaderboard.submitEntry": {
-          int score = int.Parse(f["score"]), brand = f["brand"] == "jaguar" ? 0 : 1;
+          int score = int.Parse(f["score"]), brand = f["brand"] == "jaguar" ? 1 : 2;
           Entry e = State.Entries.Find(x => x.Day == Options.Date && x.User == me);
           if (e == null) {
             State.Entries.Add(new Entry { Day = Options.Date, User = me, Score = score, Brand = brand });

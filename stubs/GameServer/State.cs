@@ -56,7 +56,7 @@ namespace GameServer {
     public int Points;
   }
 
-  /// <summary>A user's best score of a day; brand 0 = jaguar, 1 = solnonor.</summary>
+  /// <summary>A user's best score of a day; brand 1 = jaguar, 2 = solnonor (the game shows 1 as Jaguar).</summary>
   public class Entry {
     public string Day;
     public User User;
