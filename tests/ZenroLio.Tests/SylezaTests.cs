@@ -107,7 +107,7 @@ namespace ZenroLio.Tests
             var game = NewAdult(server);
             foreach (var (name, score, brand) in new[] { ("Bo", 300, "solnonor"), ("Cy", 900, "jaguar"), ("Di", 120, "jaguar"), ("Ed", 700, "solnonor") })
             {
-                var reply = JsonNode.Parse(server.Server.Handle("users.register", new NameValueCollection { ["firstname"] = name, ["email"] = name + "@example.com", ["password"] = "pw" }));
+                var reply = JsonNode.Parse(server.Server.Handle("users.register", new NameValueCollection { ["firstname"] = name, ["email"] = name + "@example.com", ["password"] = "pw", ["passwordconfirm"] = "pw" }));
                 server.Server.Handle("leaderboard.submitEntry", new NameValueCollection { ["session"] = (string)reply["data"]["session"], ["score"] = score.ToString(), ["brand"] = brand });
             }
 
