@@ -63,7 +63,7 @@ namespace ZenroLio.Tests
             using var server = EventServer();
             var game = NewAdult(server);
             Assert.Contains("button syleZaBtn: SYLEZA CHALLENGE", game.Screen);
-            Assert.DoesNotContain("classicBtn", game.Screen);
+            Assert.DoesNotContain("singlePlayerBtn", game.Screen);
 
             game.Do("click syleZaBtn");
             game.Wait(1).Do("click playBtn");
