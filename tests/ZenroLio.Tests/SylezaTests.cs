@@ -188,6 +188,9 @@ namespace ZenroLio.Tests
                 return c;
             }
 
+            // As Syleza's Play sets them.
+            GameState.startingHandSize = 5;
+            GameState.burnRule = false;
             var zenroLio = new GameObject("game").AddComponent<ZenroLioGame>();
             zenroLio.PlayGame<LeaderboardMode>();
             Deck you = zenroLio.GetPlayer(0).deck, ai = zenroLio.GetPlayer(1).deck;
