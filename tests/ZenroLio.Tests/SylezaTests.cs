@@ -76,10 +76,16 @@ namespace ZenroLio.Tests
             }
             Assert.Contains("p1CardCountContainer: 5", game.Wait(4).Screen);
 
+            // Picks vary, as a player's do: always the same stat can go round for ever.
+            var random = new System.Random(1);
             string screen = game.Screen;
-            for (int i = 0; i < 600 && !screen.Contains("YOUR SCORE"); i++)
+            for (int i = 0; i < 1200 && !screen.Contains("YOUR SCORE"); i++)
             {
-                game.Do("click stat");
+                var stats = Regex.Matches(screen, @"\[(\d+)\] button stat:");
+                if (stats.Count > 0)
+                {
+                    game.Do("click " + stats[random.Next(Math.Min(5, stats.Count))].Groups[1].Value);
+                }
                 screen = game.Wait(1).Screen;
             }
             int score = int.Parse(Text(screen, "jaguarTotalScoreText"));
