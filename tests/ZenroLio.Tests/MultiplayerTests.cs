@@ -278,12 +278,11 @@ namespace ZenroLio.Tests
             Assert.Contains("button inviteBtn", a.Screen);
         }
 
-        [Fact]
-        public void BackingOutOfTheInviteSettingsEndsTheGame()
+        /// <summary>
+        /// Invites userB, picks 15 cards, then backs out of the burn rule and the hand size.
+        /// </summary>
+        static void BackOutOfAnInvite(GameClient a, string userB)
         {
-            using var server = new TestServer();
-            var a = Register(server, "jaguarBtn", out _);
-            Register(server, "solnoNorBtn", out string userB);
             ToMultiplayerMenu(a);
             a.Do("click inviteBtn");
             a.Wait(1);
@@ -292,13 +291,20 @@ namespace ZenroLio.Tests
             a.Wait(1);
             a.Do("click fifteenCardsButton");
             a.Wait(1);
-
             a.Do("click backBtn");
             a.Wait(1);
             Assert.Contains("HOW MANY CARDS?", a.Screen);
             a.Do("click backBtn");
             a.Wait(1);
+        }
 
+        [Fact]
+        public void BackingOutOfTheInviteSettingsEndsTheGame()
+        {
+            using var server = new TestServer();
+            var a = Register(server, "jaguarBtn", out _);
+            Register(server, "solnoNorBtn", out string userB);
+            BackOutOfAnInvite(a, userB);
             Assert.Contains("title: HOME", a.Screen);
             lock (server.Server.State)
             {
@@ -314,18 +320,7 @@ namespace ZenroLio.Tests
             var a = Register(server, "jaguarBtn", out string userA);
             var b = Register(server, "solnoNorBtn", out string userB);
             // A's last own choice was 15 cards; a random match is 5 on both sides all the same.
-            ToMultiplayerMenu(a);
-            a.Do("click inviteBtn");
-            a.Wait(1);
-            a.Do("type username " + userB);
-            a.Do("click sendBtn");
-            a.Wait(1);
-            a.Do("click fifteenCardsButton");
-            a.Wait(1);
-            a.Do("click backBtn");
-            a.Wait(1);
-            a.Do("click backBtn");
-            a.Wait(1);
+            BackOutOfAnInvite(a, userB);
 
             ToMultiplayerMenu(b);
             b.Do("click randomBtn");
