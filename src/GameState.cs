@@ -222,9 +222,14 @@ namespace ZenroLio {
         }
       }
 
-      // A winner exists only once exactly one player still has cards; if none do it returns null.
+      // A winner exists once exactly one player still has cards. When a draw has taken the last
+      // cards of all, the player who chose the stat wins.
       if( playersWithCards.Count == 1 ) {
         return playersWithCards[0];
+      }
+
+      if( playersWithCards.Count == 0 ) {
+        return players[currentPlayer];
       }
 
       return null;

@@ -388,6 +388,20 @@ namespace ZenroLio.Tests
         }
 
         [Fact]
+        public void UnderTheBurnRuleADrawOfTheLastCardsEndsTheGameForThePlayerWhoChose()
+        {
+            var game = NewGame(true);
+            Player p1 = game.GetPlayer(0), p2 = game.GetPlayer(1);
+            Hold(p1, Card("a", 4, 150));
+            Hold(p2, Card("x", 6, 150));
+            game.StartPlayersTurn(p2);
+
+            Assert.Null(game.WhoWinsTurn(CardStat.Category2));
+            Assert.Same(p2, game.HasAnyoneWonGame());
+            Assert.Equal(1, ZenroLioGame.lastGameSummary.winner);
+        }
+
+        [Fact]
         public void GameEndsWhenOneSideHoldsEveryCardAndRecordsTheWinner()
         {
             var game = NewGame(false);

@@ -338,27 +338,32 @@ namespace ZenroLio.Tests
         }
 
         [Fact]
-        public void InformationAndCreditsOpenAndClose()
+        public void InformationAndCreditsOpenAndCloseOverHome()
         {
             using var server = new TestServer();
             var game = Adult(server);
-            game.Do("click settingsBtn");
+            game.Do("click jaguarBtn");
+            game.Wait(1).Do("click settingsBtn");
             game.Wait(1).Do("click infoBtn");
             game.Wait(1);
             Assert.Contains("text title: INFORMATION", game.Screen);
             game.Do("click " + Line(game, "SOLNONOR WEBSITE"));
             Assert.Contains("OpenURL: https://www.carmaker-two.example/index.html", game.Output.ToString());
-            game.Do("click " + Line(game, "button backBtn: BACK"));
+            // The back key reaches the top-most menu only: Information closes, Home stays.
+            game.Do("back");
             game.Wait(1);
             Assert.DoesNotContain("INFORMATION", game.Screen);
+            Assert.Contains("button multiplayerBtn", game.Screen);
 
             game.Do("click settingsBtn");
             game.Wait(1).Do("click creditsBtn");
             game.Wait(1);
             Assert.Contains("text title: CREDITS", game.Screen);
-            game.Do("back");
+            game.Do("click " + Line(game, "button backBtn: BACK"));
             game.Wait(1);
             Assert.DoesNotContain("CREDITS", game.Screen);
+            game.Do("back");
+            game.Wait(1);
             Assert.Contains("CHOOSE YOUR PACK", game.Screen);
         }
     }

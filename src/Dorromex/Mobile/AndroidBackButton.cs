@@ -4,7 +4,8 @@ using UnityEngine.Events;
 namespace Dorromex.Mobile
 {
     /// <summary>
-    /// Raises pressed when the back key (Escape) goes down while the menu it sits on is showing.
+    /// Raises pressed when the back key (Escape) goes down while the menu it sits on is the
+    /// top-most one showing.
     /// </summary>
     public class AndroidBackButton : MonoBehaviour
     {
@@ -14,9 +15,15 @@ namespace Dorromex.Mobile
         /// Set once a button has raised the current press.
         /// </summary>
         static bool pressTaken;
+        /// <summary>
+        /// Counts the times a menu has come on, so the one that came on last is the top-most.
+        /// </summary>
+        static int shownCount;
 
         CanvasGroup canvasGroup;
+        bool showing;
         bool wasShowing;
+        int shownAt;
 
         void Update()
         {
@@ -24,18 +31,33 @@ namespace Dorromex.Mobile
             {
                 canvasGroup = GetComponent<CanvasGroup>();
             }
-            bool showing = canvasGroup == null || canvasGroup.alpha > 0f;
+            showing = canvasGroup == null || canvasGroup.alpha > 0f;
+            if (showing && !wasShowing)
+            {
+                shownAt = ++shownCount;
+            }
 
             if (!Input.GetKeyDown(KeyCode.Escape))
             {
                 pressTaken = false;
             }
-            // A screen that another screen's back handler has just brought on (showing now, not
-            // at its last Update) does not take the same press again.
-            else if (showing && (wasShowing || !pressTaken))
+            // The press goes to one menu only, chosen before any handler runs, so a screen that
+            // the handler brings on does not take the same press again.
+            else if (!pressTaken)
             {
                 pressTaken = true;
-                pressed.Invoke();
+                AndroidBackButton top = null;
+                foreach (AndroidBackButton button in FindObjectsOfType<AndroidBackButton>())
+                {
+                    if (button.showing && (top == null || button.shownAt > top.shownAt))
+                    {
+                        top = button;
+                    }
+                }
+                if (top != null)
+                {
+                    top.pressed.Invoke();
+                }
             }
 
             wasShowing = showing;
