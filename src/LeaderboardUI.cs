@@ -386,8 +386,8 @@ namespace ZenroLio
 
 			if (leaderboard.userEntry.rank > 0)
 			{
-				// A brand value of 1 maps to the first name. Any other value maps to the second.
-				currentBrandText.text = leaderboard.userEntry.brand == 1 ? "Northvale" : "Ridgecrest";
+				// As the table's rows: a brand value of 1 shows Jaguar and every other value shows SolnoNor.
+				currentBrandText.text = leaderboard.userEntry.brand == 1 ? "Jaguar" : "SolnoNor";
 			}
 
 			currentScoreText.text = leaderboard.userEntry.rank == 0 ? "-" : leaderboard.userEntry.score.ToString ("n0");

@@ -52,15 +52,40 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         bool on;
+        ToggleGroup inGroup;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
-        /// <summary>A change raises onValueChanged.</summary>
+        public ToggleGroup group
+        {
+            get { return inGroup; }
+            set { inGroup?.toggles.Remove(this); inGroup = value; inGroup?.toggles.Add(this); }
+        }
+
+        /// <summary>
+        /// A change raises onValueChanged. In a group, switching on switches the others off, and the
+        /// last one on stays on (Unity's default, allowSwitchOff false).
+        /// </summary>
         public bool isOn
         {
             get { return on; }
-            set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+            set
+            {
+                if (on == value) return;
+                on = value;
+                if (group != null && (on || !group.toggles.Any(t => t.on)))
+                {
+                    on = true;
+                    foreach (var t in group.toggles.ToArray()) if (t != this) t.isOn = false;
+                }
+                onValueChanged.Invoke(on);
+            }
         }
+    }
+
+    public class ToggleGroup : MonoBehaviour
+    {
+        internal List<Toggle> toggles = new List<Toggle>();
     }
 
     public class Dropdown : Selectable

@@ -328,6 +328,8 @@ namespace ZenroLio.Tests
             game.Wait(1).Do("click requestBrochureBtn");
             game.Wait(1);
             Assert.Contains("input firstname: Ann", game.Screen);
+            game.Do("toggle mrsTgl");
+            Assert.Contains("toggle mrTgl: off", game.Screen);
             Assert.DoesNotContain("Falcrest", game.Screen);
 
             game.Do("type email bob@example.com");
