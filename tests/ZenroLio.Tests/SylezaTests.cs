@@ -139,7 +139,6 @@ namespace ZenroLio.Tests
                 .Select(m => string.Join(" ", m.Groups.Values.Skip(1))).ToArray();
             Assert.Equal(new[] { "01 Cy3 Jaguar 900", "02 Ed5 SolnoNor 700", "03 Ann1 Jaguar 650", "04 Bo2 SolnoNor 300", "05 Di4 Jaguar 120" }, rows);
             Assert.Equal(("03", "Ann1", "650", "Jaguar"), (Text(screen, "currentRankText"), Text(screen, "usernameText"), Text(screen, "currentScoreText"), Text(screen, "currentBrandText")));
-            Assert.Contains("03 Ann1 " + Text(screen, "currentBrandText") + " 650", rows);
             Assert.Matches(@"countdownText: \d\d:\d\d:\d\d", screen);
 
             game.Do("click thursdayBtn");
