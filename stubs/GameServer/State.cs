@@ -17,7 +17,7 @@ namespace GameServer {
     /// <summary>The day (yyyy-MM-dd) leaderboard entries are filed under.</summary>
     public string Date = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
     /// <summary>The folder holding Data/jaguarCardData.json and Data/solnoNorCardData.json.</summary>
-    public string Resources = "../../Resources";
+    public string Resources = Path.Combine(AppContext.BaseDirectory, "Resources");
 
     public static Options Parse(string[] args) {
       Options o = new Options();

@@ -149,7 +149,9 @@ namespace UnityEngine
     /// <summary>An HTTP request (POST of a url-encoded form, or GET) that completes on the frame loop.</summary>
     public class WWW : IDisposable
     {
-        static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        // The server stand-in's HttpListener drops a kept-alive connection after 15 s idle; a pooled
+        // connection retired after 5 s idle is never reused just as the listener drops it.
+        static readonly HttpClient http = new HttpClient(new SocketsHttpHandler { PooledConnectionIdleTimeout = TimeSpan.FromSeconds(5) }) { Timeout = TimeSpan.FromSeconds(30) };
         internal readonly Task<(string text, string error)> task;
 
         public bool isDone { get; private set; }
