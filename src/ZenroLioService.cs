@@ -860,17 +860,19 @@ namespace ZenroLio
         private bool IsSuccess(ServiceRequest r)
         {
             // A reply without a "success" member reads as false, so it takes the failure path. The
-            // full reply text is logged in both cases.
+            // reply text is logged in both cases, with a session token masked as at login.
             bool success = JSON.Parse(r.www.text)["success"].AsBool;
+            string token = GetResponseVar(r, new string[] { "data", "session" });
+            string text = string.IsNullOrEmpty(token) ? r.www.text : r.www.text.Replace(token, "********");
 
             if (success)
             {
-                ServiceLog("Service Request Valid", r.endPoint + " : " + r.www.text, Color.green);
+                ServiceLog("Service Request Valid", r.endPoint + " : " + text, Color.green);
                 return success;
             }
             else
             {
-                ServiceLog("Service Request Invalid", r.endPoint + " : " + r.www.text, Color.red);
+                ServiceLog("Service Request Invalid", r.endPoint + " : " + text, Color.red);
                 return success;
             }
         }

@@ -167,9 +167,25 @@ namespace ZenroLio.Tests
             Assert.Contains("errorMessage: Incorrect username or password", game.Screen);
             Assert.Contains("input password: \n", game.Screen);
             game.Do("type password Secret12");
-            game.Do("click loginBtn");
-            game.Wait(1);
+            // The log shows the reply with the session token masked.
+            var log = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                game.Do("click loginBtn");
+                game.Wait(1);
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
             Assert.Contains(BrandSelect, game.Screen);
+            Assert.Contains("users.login : {\"success\":true", log.ToString());
+            lock (server.Server.State)
+            {
+                Assert.All(server.Server.State.Sessions.Keys, session => Assert.DoesNotContain(session, log.ToString()));
+            }
 
             Assert.Contains(BrandSelect, LoggedIn(server, "Ann1", "Secret12").Screen);
         }
