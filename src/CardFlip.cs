@@ -85,7 +85,7 @@ namespace ZenroLio {
     [ExposeMethodInEditor]
     public void Flip() {
       // Ignored while a flip is running; flipping is set only by OnStartFlip and cleared by
-      // OnCompleteFlip.
+      // OnCompleteFlip or Reset.
       if( flipping ) {
         return;
       }
@@ -114,14 +114,16 @@ namespace ZenroLio {
 
     /// <summary>
     /// Kills running tweens first so an animation in flight cannot move the card after it has been
-    /// returned to the pool.
+    /// returned to the pool; a flip killed that way never completes, so flipping is cleared here.
     /// </summary>
     public void Reset() {
       transform.DOKill();
+      flipping = false;
       transform.localEulerAngles = Vector3.zero;
       transform.localPosition = Vector3.zero;
       transform.localScale = Vector3.one;
       garageCard = false;
+      currentBack = backCanvas;
       faceUp = false;
       frontCanvas.enabled = false;
       backCanvas.enabled = false;

@@ -238,6 +238,15 @@ namespace ZenroLio.Tests
 
             // A second game skips the tutorial.
             Assert.Contains("HOW MANY CARDS?", Click(game, "singlePlayerBtn").Screen);
+
+            // Quitting while the top card flips face up leaves that card free to flip in the next game.
+            Click(game, "fiveCardsButton");
+            Click(game, "noBtn", 2.6f);
+            game.Do("back");
+            Click(game, "yesBtn");
+            Click(game, "singlePlayerBtn");
+            Click(game, "fiveCardsButton");
+            Assert.InRange(Regex.Matches(Click(game, "noBtn", 5).Screen, "button stat:").Count, 5, 10);
         }
 
         [Fact]
