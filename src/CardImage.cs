@@ -72,6 +72,8 @@ namespace ZenroLio
 			loadingRequest = Resources.LoadAsync<VideoClip>("Videos/" + cardVO.video);
 			loadingRequest.completed += (o) =>
 			{
+				// Stopped before the clip loaded: the still sprite stays and the video stays stopped.
+				if (!playing) return;
 				videoClip = (VideoClip)loadingRequest.asset;
 				videoPlayer.clip = videoClip;
 				videoPlayer.Play();
@@ -85,8 +87,9 @@ namespace ZenroLio
 			if (locked) return;
 
 			playing = false;
-			// The still sprite goes back before the video stops, so the render texture is never
-			// shown after it is destroyed.
+			// A pending DoPlay or DoSwap is cancelled and the still sprite goes back before the
+			// video stops, so the render texture is never shown after it is destroyed.
+			CancelInvoke();
 			image.texture = mainImage.texture;
 			videoPlayer.Stop();
 
