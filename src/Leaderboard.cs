@@ -68,9 +68,9 @@ namespace ZenroLio
 				return;
 			}
 
-			// Set before the request is sent. A failed request still blocks a refetch for a minute
-			// if earlier entries exist.
-			lastSync = DateTime.UtcNow;
+			// Taken before the request is sent and kept only when it succeeds, so the countdown
+			// stays counted from the reply that gave timeRemaining.
+			DateTime requested = DateTime.UtcNow;
 
 			EventManager.TriggerEvent<NavMethod> ("Processing", NavMethod.Show);
 
@@ -78,6 +78,7 @@ namespace ZenroLio
 				date,
 				(LeaderboardResponseVO response) => {
 					EventManager.TriggerEvent<NavMethod> ("Processing", NavMethod.Hide);
+					lastSync = requested;
 					timeRemaining = (int)response.timeRemaining;
 					entries = response.entries;
 					userEntry = response.userEntry;

@@ -166,6 +166,43 @@ namespace ZenroLio.Tests
         }
 
         [Fact]
+        public void LeaderboardCountdownAfterAFailedRefreshCountsFromTheLastSync()
+        {
+            using var server = new TestServer(o => { o.SylezaOver = false; o.Date = "2019-07-07"; });
+            var game = NewAdult(server);
+            string session;
+            lock (server.Server.State)
+            {
+                session = server.Server.State.Sessions.Single().Key;
+            }
+            server.Server.Handle("leaderboard.submitEntry", new NameValueCollection { ["session"] = session, ["score"] = "650", ["brand"] = "jaguar" });
+            game.Do("click syleZaBtn");
+            game.Wait(1).Do("click leaderboardBtn");
+            var first = TimeSpan.Parse(Text(game.Wait(2).Screen, "countdownText"));
+
+            // Over a minute later a refresh fails; the next visit's countdown still runs from the first sync.
+            System.Threading.Thread.Sleep(61000);
+            game.Do("back");
+            GameServer.User user;
+            lock (server.Server.State)
+            {
+                user = server.Server.State.Sessions[session];
+                server.Server.State.Sessions.Clear();
+            }
+            game.Wait(1).Do("click leaderboardBtn");
+            Assert.Contains("Unable to sync leaderboards", game.Wait(2).Screen);
+            game.Do("click okBtn");
+            lock (server.Server.State)
+            {
+                server.Server.State.Sessions[session] = user;
+            }
+            game.Wait(1).Do("click syleZaBtn");
+            game.Wait(1).Do("click leaderboardBtn");
+            var second = TimeSpan.Parse(Text(game.Wait(2).Screen, "countdownText"));
+            Assert.True(first - second >= TimeSpan.FromSeconds(61), first + " then " + second);
+        }
+
+        [Fact]
         public void SylezaOtherButtonsOpenTheScannerThePackClaimAndTheTerms()
         {
             using var server = EventServer();
