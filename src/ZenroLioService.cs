@@ -253,8 +253,9 @@ namespace ZenroLio
                 }
             }, r =>
             {
-                // On a transport failure the stored key and the user details are cleared, but the
-                // in-memory session field keeps its value.
+                // On a transport failure the session, the stored key and the user details are
+                // cleared too.
+                session = string.Empty;
                 PlayerPrefs.DeleteKey("session");
                 PlayerModel.userDetails = null;
                 onError.Invoke(r);
@@ -266,10 +267,10 @@ namespace ZenroLio
 
             List<Dictionary<string, string>> qrCodeList = new List<Dictionary<string, string>>();
 
-            // The payload is built from PlayerModel.userQRCodes, and only each code's hash is
+            // The payload is built from the userQRCodes given, and only each code's hash is
             // sent. For two codes with hashes a1 and b2, the field holds
             // [{"hash":"a1"},{"hash":"b2"}]. An empty list sends [].
-            foreach (var uqrc in PlayerModel.userQRCodes)
+            foreach (var uqrc in userQRCodes)
             {
                 qrCodeList.Add(new Dictionary<string, string>() { { "hash", uqrc.hash } });
             }
