@@ -33,6 +33,7 @@ namespace ZenroLio
 				PlayerModel.userDetails = response.user;
 				PlayerModel.userQRCodes = response.userQRCodes;
 				PlayerModel.availableQRCodes = response.qrCodes;
+				LoggedIn = true;
 			},
 			(r) => { });
 		}
@@ -47,6 +48,7 @@ namespace ZenroLio
 				PlayerModel.userDetails = response.user;
 				PlayerModel.userQRCodes = response.userQRCodes;
 				PlayerModel.availableQRCodes = response.qrCodes;
+				LoggedIn = true;
 			},
 			() => { });
 		}
@@ -63,10 +65,12 @@ namespace ZenroLio
 		public void Logout()
 		{
 			// Only userDetails is reset on logout; userQRCodes and availableQRCodes keep their
-			// last values.
+			// last values. The service signs the user out on this device even when the logout
+			// fails, so LoggedIn is cleared either way.
 			service.Logout((r) => {
 				PlayerModel.userDetails = new UserVO();
-			}, (r) => { });
+				LoggedIn = false;
+			}, (r) => { LoggedIn = false; });
 		}
 	}
 }
