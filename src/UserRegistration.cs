@@ -38,7 +38,9 @@ namespace ZenroLio
 		[ExposeMethodInEditor]
 		public void RegisterUnder18(UnityAction<UserVO> onComplete, UnityAction<Dorromex.Services.ServiceRequest> onError)
 		{
-			// Sends userDetails as it stands, with over21 left at whatever value it already holds.
+			// Clears the over21 flag before sending, so an earlier RegisterOver18 on the same
+			// details cannot register a minor as an adult.
+			userDetails.over21 = 0;
 			service.UserRegister(userDetails, (UserLoginResponseVO response) => 
 			{
 				PlayerModel.userDetails = userDetails = response.user;
