@@ -21,6 +21,7 @@ namespace ZenroLio
 
 		public void Activate()
 		{
+			rawimage.texture = webcamTexture;
 			webcamTexture.Play();
 		}
 
