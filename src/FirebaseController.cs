@@ -47,6 +47,12 @@ namespace ZenroLio
             });
         }
 
+        void OnDestroy()
+        {
+            FirebaseMessaging.TokenReceived -= OnTokenReceived;
+            FirebaseMessaging.MessageReceived -= OnMessageReceived;
+        }
+
         /// <summary>
         /// Needs userDetails to be loaded first; topics with enabled equal to 1 are subscribed and
         /// all others are unsubscribed.
