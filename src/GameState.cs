@@ -207,9 +207,9 @@ namespace ZenroLio {
       Player lastPlayer = players[currentPlayer];
 
       // currentPlayer is read before it changes, so the last player is deactivated even when the
-      // turn passes.
-      player.Activate();
+      // turn passes; that comes first, so a player who keeps the turn ends up active.
       lastPlayer.Deactivate();
+      player.Activate();
       currentPlayer = players.IndexOf( player );
     }
 
