@@ -172,6 +172,8 @@ namespace ZenroLio {
         }
 
         void OnRegistrationError(ServiceRequest r){
+            EventManager.TriggerEvent<NavMethod>("Processing", NavMethod.Hide);
+            EventManager.TriggerEvent<PlaceholderPopupEvent>("PlaceholderPopup", new PlaceholderPopupEvent("NOTICE", "Unable to connect to the server\n\nPlease check your connection and try again", delegate {}));
         }
 
 

@@ -146,6 +146,14 @@ namespace ZenroLio.Tests
 
             game.Do("click nextBtn");
             game.Do("click registerBtn");
+            // Without the server, a notice replaces the wait and the question stays.
+            server.Server.Stop();
+            game.Do("click noBtn");
+            game.Wait(1);
+            Assert.Contains("Unable to connect to the server", game.Screen);
+            Assert.DoesNotContain("PLEASE WAIT", game.Screen);
+            game.Do("click okBtn");
+            server.Server.Start();
             game.Do("click noBtn");
             game.Wait(1);
 
