@@ -137,8 +137,8 @@ namespace ZenroLio{
         }
 
         private void OnPackAvailability(){
-             // If "pack_availability" is missing, the index falls back to 0, so the first
-             // notification in the list is flipped instead. An empty list throws here.
+             // If "pack_availability" is missing, it is added to the list first, so its own
+             // entry is flipped.
              int index = GetNotificationListIndex("pack_availability");
 
             // The local model is changed before the server call returns. SetupSubscriptions
@@ -235,8 +235,8 @@ namespace ZenroLio{
         }
 
         /// <summary>
-        /// Linear search by topic name. It returns 0 rather than -1 when nothing matches, so
-        /// callers never get an out-of-range index from a missing topic, only a wrong one.
+        /// Linear search by topic name. A missing topic is added, enabled as the server starts
+        /// every topic, so callers always get that topic's own entry.
         /// </summary>
         private int GetNotificationListIndex(string topic){
             for(int i = 0; i < PlayerModel.userDetails.notifications.Count; i++){
@@ -245,8 +245,8 @@ namespace ZenroLio{
                 }
             }
 
-            // Returning 0 means a missing topic aliases to entry 0.
-            return 0;
+            PlayerModel.userDetails.notifications.Add(new UserNotification { topic = topic, enabled = 1 });
+            return PlayerModel.userDetails.notifications.Count - 1;
         }
 
         /// <summary>

@@ -157,12 +157,17 @@ namespace ZenroLio.Tests
             Assert.Contains("text title: NOTIFICATIONS", game.Screen);
 
             // Next start, with the saved session: the toggles show what the server stored.
+            lock (server.Server.State) User(server).Topics.Remove("newest_offers");
             var again = server.Client(game.Prefs);
             again.Wait(3).Do("click notificationsBtn");
             again.Wait(1).Do("click manageBtn");
             again.Wait(1);
             Assert.Contains("button packAvailability: OFF", again.Screen);
             Assert.Contains("button ourFestivals: ON", again.Screen);
+            // A topic missing from the stored list is saved under its own name.
+            again.Do("click newestOffers");
+            again.Wait(1);
+            lock (server.Server.State) Assert.Equal((1, 0), (User(server).Topics["invitation_received"], User(server).Topics["newest_offers"]));
         }
 
         [Fact]
