@@ -110,10 +110,12 @@ namespace ZenroLio {
                         if(carDescription != null) carDescription.color = Color.white;
                     
                         if(aboutText_rover != null) aboutText_rover.gameObject.SetActive(false);
+                        if(aboutText_jaguar != null) aboutText_jaguar.gameObject.SetActive(true);
 
 
 
                         if(screenshot_rover != null) screenshot_rover.gameObject.SetActive(false);
+                        if(screenshot_jag != null) screenshot_jag.gameObject.SetActive(true);
 
                         // A locked card hides its real model behind a generic title and shows how
                         // to unlock it. The model name is still used inside the hint text.
@@ -165,6 +167,12 @@ namespace ZenroLio {
                             if (solnonorSTTBtn != null) {
                                 solnonorSTTBtn.gameObject.SetActive(false);
                             }
+                            if (jaguarLockedBackground != null) {
+                                jaguarLockedBackground.SetActive(false);
+                            }
+                            if (solnonorLockedBackground != null) {
+                                solnonorLockedBackground.SetActive(false);
+                            }
                         }
                     break;
                 case "solnonor":
@@ -196,8 +204,10 @@ namespace ZenroLio {
                         if(carDescription != null) carDescription.color = Color.black;
                     
                         if(aboutText_jaguar != null) aboutText_jaguar.gameObject.SetActive(false);
+                        if(aboutText_rover != null) aboutText_rover.gameObject.SetActive(true);
 
                         if(screenshot_jag != null) screenshot_jag.gameObject.SetActive(false);
+                        if(screenshot_rover != null) screenshot_rover.gameObject.SetActive(true);
 
                         // Same locked treatment as the jaguar branch, but with no brand word in
                         // the hint and with the solnonor STT button and background shown instead.
@@ -240,6 +250,12 @@ namespace ZenroLio {
                             }
                             if (solnonorSTTBtn != null) {
                                 solnonorSTTBtn.gameObject.SetActive(false);
+                            }
+                            if (jaguarLockedBackground != null) {
+                                jaguarLockedBackground.SetActive(false);
+                            }
+                            if (solnonorLockedBackground != null) {
+                                solnonorLockedBackground.SetActive(false);
                             }
                         }
                     break;
@@ -285,21 +301,29 @@ namespace ZenroLio {
 
         public void AddListeners() {
             if (testDriveBtn != null) {
-                testDriveBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnTestDrive);
+                testDriveBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListenerOnce(OnTestDrive);
             }
 
             if (brochureBtn != null) {
-                brochureBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnBrochure);
+                brochureBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListenerOnce(OnBrochure);
             }
 
             if (keepMeInformedBtn != null) {
-                keepMeInformedBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(OnKeepMeInformed);
+                keepMeInformedBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.AddListenerOnce(OnKeepMeInformed);
             }
         }
 
         public void RemoveListeners() {
             if (testDriveBtn != null) {
                 testDriveBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(OnTestDrive);
+            }
+
+            if (brochureBtn != null) {
+                brochureBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(OnBrochure);
+            }
+
+            if (keepMeInformedBtn != null) {
+                keepMeInformedBtn.gameObject.GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(OnKeepMeInformed);
             }
         }
 
