@@ -280,9 +280,7 @@ namespace ZenroLio
         
         foreach (GameObject obj in dualBrandings)
         {
-          // Dual brandings are touched only when neither single-brand set is shown, so in
-          // single-brand mode they keep whatever state they already had.
-          if (obj != null && !(showJaguarBrandings || showSolnoNorBrandings))
+          if (obj != null)
           {
             obj.SetActive(isDualBrand);
           }

@@ -43,6 +43,7 @@ namespace ZenroLio {
             else
             {
                 background.color = new Color32( 233,233,233, 255 );
+                label.color = new Color32( 30,30,30, 255 );
                 label.text = "OFF";
                 ( (RectTransform)circle.transform ).DOAnchorPosX( -39.6f, 0.2f );
                 ( (RectTransform)label.transform ).DOAnchorPosX( 22f, 0.2f );
