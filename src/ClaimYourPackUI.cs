@@ -147,7 +147,7 @@ namespace ZenroLio
             town.Validate(false);
             postcode.Validate(false);
 
-            if (!address1.isValid || !address2.isValid || !address3 || !town.isValid || !postcode.isValid) {
+            if (!address1.isValid || !address2.isValid || !address3.isValid || !town.isValid || !postcode.isValid) {
                 return;
             }
 

@@ -364,6 +364,7 @@ namespace ZenroLio
             }
 
             errorMessage.text = "";
+            emailErrorMessage.gameObject.SetActive(false);
         }
 
         private void OnPrivacyPolicy()

@@ -104,7 +104,6 @@ namespace ZenroLio
 						return;
 					}
 
-					PushOffToLeft ();
 					RemoveListeners ();
 					break;
 			}

@@ -460,8 +460,8 @@ namespace ZenroLio
 
         void PlayTopCard()
         {
-            // Has no top-card check, so an empty deck would fail here.
-            if (!currentDeck) return;
+            // An empty deck, as after a hide while the delayed call was pending, plays nothing.
+            if (!currentDeck || !currentDeck.TopCard()) return;
             currentDeck.TopCard().PlayVideo();
         }
 

@@ -46,9 +46,8 @@ namespace ZenroLio{
         // Public methods
         //
         public void AddListeners(){
-            // AddListener is not deduplicated. Two popups shown before OK would attach OnOkClick
-            // twice, but the first click removes the listener, so only one set of calls is made.
-            okBtn.onClick.AddListener(OnOkClick);
+            // Two popups shown before OK still attach OnOkClick once.
+            okBtn.onClick.AddListenerOnce(OnOkClick);
             AudioManager.instance.PlaySfx("dustyroom_multimedia_simple_select_blip");
         }
         

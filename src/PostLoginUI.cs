@@ -100,7 +100,7 @@ namespace ZenroLio
         /// </summary>
         private void OnBack()
         {
-            OnNavigation(NavMethod.Hide);
+            OnNavigation(NavMethod.HideOnBack);
             EventManager.TriggerEvent("BrandSelect", NavMethod.ShowOnBack);
         }
 

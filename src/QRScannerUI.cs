@@ -144,6 +144,7 @@ namespace ZenroLio
 		public void RemoveListeners()
 		{
 			BarsUI.instance.Hide();
+			returnToRedeemPack = false;
             androidBackBtn.pressed.RemoveListener(OnBackBtn);
 
 			if(qrController != null)
@@ -169,9 +170,14 @@ namespace ZenroLio
 			qrController.StopWork();
 			scanner.SetActive(false);
 
-			// A non-null showBrand means a card was set from an earlier scan, so back goes to
-			// MyCards rather than Syleza.
-			if (MyCardsUI.showBrand != null)
+			// Opened from RedeemPack, back returns there. Otherwise a non-null showBrand means a
+			// card was set from an earlier scan, so back goes to MyCards rather than Syleza.
+			if (returnToRedeemPack)
+			{
+				OnNavigation(NavMethod.HideOnBack);
+				EventManager.TriggerEvent("RedeemPack", NavMethod.ShowOnBack);
+			}
+			else if (MyCardsUI.showBrand != null)
 			{
 				OnNavigation(NavMethod.HideOnBack);
 				EventManager.TriggerEvent("MyCards", NavMethod.ShowOnBack);

@@ -53,17 +53,15 @@ namespace ZenroLio{
         public void AddListeners(){
             backBtn.onClick.AddListenerOnce(OnBack);
             androidBackBtn.pressed.AddListenerOnce(OnBack);
-            // These use plain AddListener. Showing the screen twice without hiding it in between
-            // would attach OnNotifications and OnSFX twice, and a double OnSFX cancels itself out.
-            notificationsBtn.onClick.AddListener(OnNotifications);            
-            sfxBtn.onClick.AddListener(OnSFX);
+            notificationsBtn.onClick.AddListenerOnce(OnNotifications);            
+            sfxBtn.onClick.AddListenerOnce(OnSFX);
 
             // Editing is enabled only when details are loaded and over21 is exactly 1. Otherwise
             // the button is disabled and covered by the overlay.
             if(PlayerModel.userDetails != null && PlayerModel.userDetails.over21 == 1){
                 editAccountDetailsBtn.interactable = true;
                 editAccountDetailsOverlay.SetActive(false);
-                editAccountDetailsBtn.onClick.AddListener(OnEditAccountDetails);
+                editAccountDetailsBtn.onClick.AddListenerOnce(OnEditAccountDetails);
             } else{
                 editAccountDetailsBtn.interactable = false;
                 editAccountDetailsOverlay.SetActive(true);
