@@ -104,6 +104,7 @@ namespace ZenroLio
 						return;
 					}
 
+					PushOffToLeft ();
 					RemoveListeners ();
 					break;
 			}
