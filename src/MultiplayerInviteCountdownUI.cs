@@ -89,8 +89,8 @@ namespace ZenroLio
             // delay.
             CountdownTick();
 
-            // Each call builds a new looping sequence that is never killed here, so showing the
-            // screen again adds another loop on the same image.
+            // Each call builds a new looping sequence; RemoveListeners kills it when the screen
+            // hides.
             AnimateRevCounter();
 
             // The first poll waits one second; later polls are rescheduled only from inside the
@@ -104,6 +104,13 @@ namespace ZenroLio
             androidBackBtn.pressed.RemoveListener(OnBackBtn);
             playSoloBtn.RemoveCallback();
             inviteAgain.RemoveCallback();
+
+            // Every hide, back or not, stops the countdown, polling and rev counter animation;
+            // AddListeners starts them again on show.
+            timerRunning = false;
+            CancelInvoke();
+            jaguarRevCounterForeground.DOKill();
+            solnoNorRevCounterForeground.DOKill();
         }
 
         /// <summary>
@@ -463,6 +470,7 @@ namespace ZenroLio
             seq.Append(tween);
 
             seq.SetLoops(-1);
+            seq.SetTarget(revCounterForeground);
         }
 
         /// <summary>

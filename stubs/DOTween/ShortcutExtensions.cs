@@ -149,6 +149,14 @@ namespace DG.Tweening {
       return t;
     }
 
+    /// <summary>
+    /// The object that DOKill finds the tween by.
+    /// </summary>
+    public static T SetTarget<T>( this T t, object target ) where T : Tween {
+      t.target = target;
+      return t;
+    }
+
     public static T OnStart<T>( this T t, TweenCallback action ) where T : Tween {
       t.onStart = action;
       return t;
