@@ -68,6 +68,11 @@ namespace ZenroLio {
 			androidBackBtn.pressed.RemoveListener(OnBackBtn);
 			playSoloBtn.RemoveCallback();
 			inviteAgainBtn.RemoveCallback();
+
+			// Stops the countdown and polling on every hide, back or not; AddListeners starts them
+			// again.
+			timerRunning = false;
+			this.CancelInvoke();
 		}
 
 		public void OnNavigation(NavMethod method) {
@@ -116,6 +121,12 @@ namespace ZenroLio {
 			MultiplayerModel.game = null;
 
 			FindObjectOfType<ZenroLioService>().JoinRandomGame(delegate(MPGameResponseVO response) {
+				// The screen was left while the request was in flight: the game it joined is ended.
+				if(timerRunning == false) {
+					FindObjectOfType<ZenroLioService>().EndGame(response.game.id, delegate(MPGameResponseVO r) {}, delegate(ServiceRequest request) {});
+					return;
+				}
+
 				MultiplayerModel.game = response.game;
 
 				//Check opponent has joined
@@ -131,22 +142,28 @@ namespace ZenroLio {
 		}
 
 		private void CheckForOpponent() {
-			// Stops polling once the countdown has expired or an error popup has been shown.
+			// Stops polling once the countdown has expired, an error popup has been shown or the
+			// screen has been left.
 			if(timerRunning == false) {
 				return;
 			}
 
 			FindObjectOfType<ZenroLioService>().GetGameData(MultiplayerModel.game.id, delegate(MPGameResponseVO response) {
+				// A reply that arrives after the screen was left is dropped.
+				if(timerRunning == false) {
+					return;
+				}
+
 				MultiplayerModel.game = response.game;
 
-				// A finished game shows the popup but does not return; the users[1] check below
-				// still runs and can schedule another poll, which the popup's OnBack cancels.
+				// A finished game shows the popup and goes no further.
 				if (MultiplayerModel.game.gameStatus == "game_over")
 				{
 					timerRunning = false;
 					EventManager.TriggerEvent("PlaceholderPopup", new PlaceholderPopupEvent("NOTICE", "Multiplayer out of sync\n\nPlease try again", delegate() {
 						OnBack();
 					}));
+					return;
 				}
 
 				// The second user slot stays id 0 until an opponent joins.
@@ -191,8 +208,9 @@ namespace ZenroLio {
 		private void AnimateRevCounter() {
 			Image revCounterForeground = PlayerModel.brand == Brand.JAGUAR ? jaguarRevCounterForeground : solnoNorRevCounterForeground;
 
-			// The sequence loops forever and is never killed here, so each StartLooking, including
-			// Invite Again, adds another looping tween on the same image.
+			// The sequence loops forever, so the one from an earlier StartLooking, including Invite
+			// Again, is killed first.
+			revCounterForeground.DOKill();
 			Sequence s = DOTween.Sequence();
 			var to = new DOSetter<float>(x => revCounterForeground.fillAmount = x);
 			s.Append(DOTween.To(to, 0f, 0.2666f, 0.25f));
@@ -202,6 +220,7 @@ namespace ZenroLio {
 			s.Append(DOTween.To(to, 0.3666f, 0.8f, 0.5f));
 			s.Append(DOTween.To(to, 0.8f, 0f, 1f));
 			s.SetLoops(-1);
+			s.SetTarget(revCounterForeground);
 		}
 
 		private void CountdownTick() {

@@ -69,6 +69,11 @@ namespace ZenroLio
         public void RemoveListeners()
         {
             androidBackBtn.pressed.RemoveListener(OnBackBtn);
+
+            // Stops the countdown, polling and the delayed ready call on every hide, back or not;
+            // showing the screen starts them again.
+            timerRunning = false;
+            CancelInvoke();
         }
 
         public void OnNavigation(NavMethod method)
@@ -131,12 +136,9 @@ namespace ZenroLio
 
         private void AcceptChallenge()
         {
-            // A lambda Invoke is not stopped by CancelInvoke, so backing out within 1.5 seconds
-            // can still send this request, and it would read a null game.
-            this.Invoke(() =>
-            {
-                service.SetReadyPlayer(MultiplayerModel.game.id, SetReadyPlayerCallback, SetReadyPlayerError);
-            }, 1.5f);
+            // Invoked by name, so CancelInvoke stops it when the player backs out within 1.5
+            // seconds.
+            Invoke("OnYesBtn", 1.5f);
         }
 
         private void CheckForStartGame()
@@ -259,6 +261,9 @@ namespace ZenroLio
 
         private void SetReadyPlayerCallback(MPGameResponseVO response)
         {
+            // A reply that arrives after the screen was left does not bring the game back.
+            if (!timerRunning) return;
+
             MultiplayerModel.game = response.game;
         }
 
@@ -274,6 +279,10 @@ namespace ZenroLio
 
         private void CheckForStartGameCallback(MPGameResponseVO response)
         {
+            // A reply that arrives after the screen was left is dropped, so the game is not
+            // brought back and polling stays stopped.
+            if (!timerRunning) return;
+
             MultiplayerModel.game = response.game;
             if (MultiplayerModel.game.gameStatus == "game_over")
             {
@@ -317,7 +326,7 @@ namespace ZenroLio
             }
 
             // Polls again every second until the game ends, starts, or the countdown runs out;
-            // CancelInvoke in OnBack stops it.
+            // CancelInvoke on hide stops it.
             Invoke("CheckForStartGame", 1);
         }
 

@@ -45,6 +45,20 @@ namespace ZenroLio.Tests
             return this;
         }
 
+        /// <summary>
+        /// Runs the commands while the server holds its replies back under the lock given; they
+        /// come in once it is released, at the next frame.
+        /// </summary>
+        public void HoldingReplies(object serverLock, params string[] commands)
+        {
+            lock (serverLock)
+            {
+                Set("WaitForHttp", false);
+                foreach (var command in commands) Do(command);
+            }
+            Set("WaitForHttp", true);
+        }
+
         void Set(string name, object value)
         {
             var property = host.GetProperty(name, BindingFlags.Public | BindingFlags.Static);

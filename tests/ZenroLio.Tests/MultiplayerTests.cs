@@ -347,6 +347,43 @@ namespace ZenroLio.Tests
         }
 
         [Fact]
+        public void LeavingRandomWhileRepliesAreOnTheirWayLeavesNothingBehind()
+        {
+            using var server = new TestServer();
+            var a = Register(server, "jaguarBtn", out _);
+            var b = Register(server, "solnoNorBtn", out _);
+            ToMultiplayerMenu(a);
+            a.HoldingReplies(server.Server.State, "click randomBtn", "wait 0.5", "click backBtn");
+            Run(2, a, b);
+
+            ToMultiplayerMenu(b);
+            b.Do("click randomBtn");
+            Run(3, a, b);
+            // The game A joined is over: B is not paired with it, and A's screen does not follow.
+            Assert.Contains("FINDING AN OPPONENT", b.Screen);
+            Assert.DoesNotContain("OPPONENT FOUND", a.Screen);
+
+            // A is paired with B and backs out before its ready call, with a poll on its way.
+            a.Do("click randomBtn");
+            for (int i = 0; i < 60 && !a.Screen.Contains("OPPONENT FOUND"); i++) a.Wait(1f / 30);
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                a.HoldingReplies(server.Server.State, "wait 1.1", "back");
+                Run(3, a, b);
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+            Assert.DoesNotContain("NullReferenceException", errors.ToString());
+            Assert.Contains("button randomBtn", a.Screen);
+            Assert.DoesNotContain("okBtn", a.Screen);
+        }
+
+        [Fact]
         public void AloneInRandomForTwoMinutesEndsTheGame()
         {
             using var server = new TestServer();
