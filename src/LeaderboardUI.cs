@@ -283,7 +283,13 @@ namespace ZenroLio
 				() =>
 				{
 					// A cached Sync calls back at once, and a network reply can arrive after
-					// another tab was chosen. Cancelling stops two tick loops from running.
+					// another tab was chosen: that reply is dropped, so the chosen tab keeps its
+					// own day. Cancelling stops two tick loops from running.
+					if (leaderboard.day != currentDay)
+					{
+						return;
+					}
+
 					CancelInvoke ();
 					PopuplateLeaderboard (leaderboard);
 				},

@@ -141,6 +141,13 @@ namespace ZenroLio.Tests
             Assert.Equal(("03", "Ann1", "650", "Jaguar"), (Text(screen, "currentRankText"), Text(screen, "usernameText"), Text(screen, "currentScoreText"), Text(screen, "currentBrandText")));
             Assert.Matches(@"countdownText: \d\d:\d\d:\d\d", screen);
 
+            // Thursday's reply comes in after Friday, whose data is fresh enough to reuse, is chosen
+            // again: Friday stays.
+            game.HoldingReplies(server.Server.State, "click thursdayBtn", "click fridayBtn");
+            screen = game.Wait(2).Screen;
+            Assert.Contains("nameText: Cy3", screen);
+            Assert.Contains("text liveHeader: ENDS IN", screen);
+
             game.Do("click thursdayBtn");
             Assert.Contains("THURSDAY'S TOP TENS WERE...", game.Wait(2).Screen);
 
