@@ -156,6 +156,9 @@ namespace ZenroLio
                 EventManager.TriggerEvent("MultiplayerInviteCountdown", NavMethod.Show);
             }, (e) => {
                 waitingForOpponent.SetActive(false);
+                // Clearing the active game lets invite polling resume, so the invite is offered
+                // again to accept or decline.
+                MultiplayerModel.game = null;
                 EventManager.TriggerEvent("PlaceholderPopup", new PlaceholderPopupEvent("NOTICE", "Error connecting to the server\n\nPlease check your connection and try again", () => {
 
             	}));
