@@ -230,18 +230,19 @@ namespace ZenroLio
         }
 
         /// <summary>
-        /// In multiplayer, a focus change or a pause is treated the same as a confirmed quit. The
-        /// match then ends early.
+        /// In multiplayer, losing focus or pausing while the match screen shows is treated the same
+        /// as a confirmed quit. The match then ends early, once: the quit hides the screen, and
+        /// regaining focus or resuming does nothing.
         /// </summary>
         void OnApplicationFocus(bool hasFocus)
         {
-            if (game != null && game.gameState != null && game.gameState.GetGameStateString() == "MultiplayerMode")
+            if (!hasFocus && canvasGroup.alpha > 0f && game != null && game.gameState != null && game.gameState.GetGameStateString() == "MultiplayerMode")
                 OnBackConfirm();
         }
 
         void OnApplicationPause(bool pauseStatus)
         {
-            if (game != null && game.gameState != null && game.gameState.GetGameStateString() == "MultiplayerMode")
+            if (pauseStatus && canvasGroup.alpha > 0f && game != null && game.gameState != null && game.gameState.GetGameStateString() == "MultiplayerMode")
                 OnBackConfirm();
         }
 
