@@ -233,9 +233,8 @@ namespace ZenroLio
 
         public void OnShare()
         {
-            // The username is appended without URL encoding, so characters like spaces or '&' go
-            // into the query string as they are.
-            string url = "https://www.cardshare.example/share.php?un=" + PlayerModel.userDetails.username;
+            // The username is URL encoded, so characters like spaces or '&' stay part of its value.
+            string url = "https://www.cardshare.example/share.php?un=" + System.Uri.EscapeDataString(PlayerModel.userDetails.username);
 
             Sharing.ShareURL(url, "Northwind Motors ZenroLio");
         }

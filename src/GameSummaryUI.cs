@@ -101,6 +101,8 @@ namespace ZenroLio
 		public void RemoveListeners()
 		{
 			androidBackBtn.pressed.RemoveListener(OnTimeout);
+			// Any hide cancels the pending timer; SetupUI starts it again on show.
+			CancelInvoke();
 		}
 
 		private void OnTimeout()
