@@ -88,18 +88,7 @@ namespace ZenroLio.Tests
             game.Do("click showPasswordBtn");
             Assert.Contains("button showPasswordBtn: HIDE", game.Screen);
             // The strongest password scores 4: the strength bar must take it without throwing.
-            var errors = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(errors);
-            try
-            {
-                game.Do("type shownPassword Abcdef1!");
-            }
-            finally
-            {
-                Console.SetError(stderr);
-            }
-            Assert.DoesNotContain("PasswordStrength", errors.ToString());
+            Assert.DoesNotContain("PasswordStrength", GameClient.Log(() => game.Do("type shownPassword Abcdef1!")));
             game.Do("click registrationBtn");
             game.Wait(1);
 
@@ -176,23 +165,12 @@ namespace ZenroLio.Tests
             Assert.Contains("input password: \n", game.Screen);
             game.Do("type password Secret12");
             // The log shows the reply with the session token masked.
-            var log = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(log);
-            try
-            {
-                game.Do("click loginBtn");
-                game.Wait(1);
-            }
-            finally
-            {
-                Console.SetError(stderr);
-            }
+            string log = GameClient.Log(() => { game.Do("click loginBtn"); game.Wait(1); });
             Assert.Contains(BrandSelect, game.Screen);
-            Assert.Contains("users.login : {\"success\":true", log.ToString());
+            Assert.Contains("users.login : {\"success\":true", log);
             lock (server.Server.State)
             {
-                Assert.All(server.Server.State.Sessions.Keys, session => Assert.DoesNotContain(session, log.ToString()));
+                Assert.All(server.Server.State.Sessions.Keys, session => Assert.DoesNotContain(session, log));
             }
 
             Assert.Contains(BrandSelect, LoggedIn(server, "Ann1", "Secret12").Screen);

@@ -45,6 +45,31 @@ namespace ZenroLio.Tests
             return this;
         }
 
+        static readonly object logLock = new object();
+
+        /// <summary>
+        /// What the games log to stderr while the action runs. Tests run side by side, so only one
+        /// at a time turns stderr aside.
+        /// </summary>
+        public static string Log(Action action)
+        {
+            lock (logLock)
+            {
+                var log = new StringWriter();
+                var stderr = Console.Error;
+                Console.SetError(log);
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    Console.SetError(stderr);
+                }
+                return log.ToString();
+            }
+        }
+
         /// <summary>
         /// Runs the commands while the server holds its replies back under the lock given; they
         /// come in once it is released, at the next frame.

@@ -366,19 +366,12 @@ namespace ZenroLio.Tests
             // A is paired with B and backs out before its ready call, with a poll on its way.
             a.Do("click randomBtn");
             for (int i = 0; i < 60 && !a.Screen.Contains("OPPONENT FOUND"); i++) a.Wait(1f / 30);
-            var errors = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(errors);
-            try
+            string log = GameClient.Log(() =>
             {
                 a.HoldingReplies(server.Server.State, "wait 1.1", "back");
                 Run(3, a, b);
-            }
-            finally
-            {
-                Console.SetError(stderr);
-            }
-            Assert.DoesNotContain("NullReferenceException", errors.ToString());
+            });
+            Assert.DoesNotContain("NullReferenceException", log);
             Assert.Contains("button randomBtn", a.Screen);
             Assert.DoesNotContain("okBtn", a.Screen);
         }
