@@ -19,13 +19,10 @@ namespace ZenroLio
 
         public static string GenerateDOBString(int day, int month, string year)
         {
-            var d = day;
-            var m = month;
-
             // Pads to the format the age checks parse: (5, 3, "2001") gives "05-03-2001". The year
             // is passed through as given.
-            var dayStr = d < 10 ? "0" + d.ToString() : d.ToString();
-            var monthStr = m < 10 ? "0" + m.ToString() : m.ToString();
+            var dayStr = day < 10 ? "0" + day.ToString() : day.ToString();
+            var monthStr = month < 10 ? "0" + month.ToString() : month.ToString();
 
             return dayStr + "-" + monthStr + "-" + year;
         }
