@@ -56,9 +56,7 @@ namespace ZenroLio
 		[ExposeMethodInEditor]
 		public void PasswordReset()
 		{
-			string name = userName;
-
-			service.UserRequestPasswordReset(name, (r) => { }, (r) => { });
+			service.UserRequestPasswordReset(userName, (r) => { }, (r) => { });
 		}
 
 		[ExposeMethodInEditor]
