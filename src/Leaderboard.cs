@@ -79,7 +79,7 @@ namespace ZenroLio
 				(LeaderboardResponseVO response) => {
 					EventManager.TriggerEvent<NavMethod> ("Processing", NavMethod.Hide);
 					lastSync = requested;
-					timeRemaining = (int)response.timeRemaining;
+					timeRemaining = response.timeRemaining;
 					entries = response.entries;
 					userEntry = response.userEntry;
 					onComplete.Invoke ();

@@ -904,7 +904,7 @@ namespace ZenroLio
             }
 
             // The node is converted to its string value, which is how the session token is read.
-            string data = (string)node;
+            string data = node;
 
             return data;
         }
