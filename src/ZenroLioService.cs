@@ -286,8 +286,8 @@ namespace ZenroLio
             {
                 if (IsSuccess(r))
                 {
-                    UserQRCodesResponse loginResponse = GetResponseData<UserQRCodesResponse>(r, new string[] { "data" });
-                    onComplete.Invoke(loginResponse);
+                    UserQRCodesResponse qrCodesResponse = GetResponseData<UserQRCodesResponse>(r, new string[] { "data" });
+                    onComplete.Invoke(qrCodesResponse);
                 }
                 else
                 {
@@ -408,11 +408,11 @@ namespace ZenroLio
             {
                 if (IsSuccess(r))
                 {
-                    UserResponseVO loginResponse = GetResponseData<UserResponseVO>(r, new string[] { "data" });
-                    loginResponse.user.claimPackAvailable = loginResponse.user.claimPackAvailable2;
-                    loginResponse.user.sylezaOver = loginResponse.user.sylezaOver2;
-                    loginResponse.user.beforeSyleza = loginResponse.user.beforeSyleza2;
-                    onComplete.Invoke(loginResponse);
+                    UserResponseVO userResponse = GetResponseData<UserResponseVO>(r, new string[] { "data" });
+                    userResponse.user.claimPackAvailable = userResponse.user.claimPackAvailable2;
+                    userResponse.user.sylezaOver = userResponse.user.sylezaOver2;
+                    userResponse.user.beforeSyleza = userResponse.user.beforeSyleza2;
+                    onComplete.Invoke(userResponse);
                 }
                 else
                 {
@@ -435,11 +435,11 @@ namespace ZenroLio
             {
                 if (IsSuccess(r))
                 {
-                    UserResponseVO loginResponse = GetResponseData<UserResponseVO>(r, new string[] { "data" });
-                    loginResponse.user.claimPackAvailable = loginResponse.user.claimPackAvailable2;
-                    loginResponse.user.sylezaOver = loginResponse.user.sylezaOver2;
-                    loginResponse.user.beforeSyleza = loginResponse.user.beforeSyleza2;
-                    onComplete.Invoke(loginResponse);
+                    UserResponseVO userResponse = GetResponseData<UserResponseVO>(r, new string[] { "data" });
+                    userResponse.user.claimPackAvailable = userResponse.user.claimPackAvailable2;
+                    userResponse.user.sylezaOver = userResponse.user.sylezaOver2;
+                    userResponse.user.beforeSyleza = userResponse.user.beforeSyleza2;
+                    onComplete.Invoke(userResponse);
                 }
                 else
                 {
@@ -508,8 +508,8 @@ namespace ZenroLio
             {
                 if (IsSuccess(r))
                 {
-                    var gameInvitesData = GetResponseData<LeaderboardResponseVO>(r, new string[] { "data" });
-                    onComplete.Invoke(gameInvitesData);
+                    var leaderboardData = GetResponseData<LeaderboardResponseVO>(r, new string[] { "data" });
+                    onComplete.Invoke(leaderboardData);
                 }
                 else
                 {
