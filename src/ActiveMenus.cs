@@ -1,6 +1,6 @@
 namespace ZenroLio
 {
-	// This is just a static class used by the Start() method in SceneLoader
+	// This is just a static class used by the Awake() method in Main
 	// This defines the MENUS and OVERLAYS that will be loaded at app start
 	public class ActiveMenus
 	{
