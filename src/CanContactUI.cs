@@ -83,12 +83,11 @@ namespace ZenroLio
 
         void OnYesBtn() {
             EventManager.TriggerEvent<NavMethod>("Processing", NavMethod.Show);
-            ZenroLioService tempService = service;
             Dictionary<string, string> postFields = new Dictionary<string, string> { 
                 { "marketing", "1" },
                 { "canContact", "1" }
             };
-            tempService.EditUserDetails(
+            service.EditUserDetails(
                 postFields,
                 delegate (UserResponseVO response) {
                     PlayerModel.userDetails = response.user;
@@ -105,12 +104,11 @@ namespace ZenroLio
 
         void OnNoBtn() {
             EventManager.TriggerEvent<NavMethod>("Processing", NavMethod.Show);
-            ZenroLioService tempService = service;
             Dictionary<string, string> postFields = new Dictionary<string, string> { 
                 { "marketing", "0" },
                 { "canContact", "1" }
             };
-            tempService.EditUserDetails(
+            service.EditUserDetails(
                 postFields,
                 delegate (UserResponseVO response) {
                     PlayerModel.userDetails = response.user;
