@@ -176,7 +176,7 @@ namespace ZenroLio {
 					// Centres the pin by moving the container opposite to the pin's scaled
 					// position; the extra -231 shifts the view down, presumably to leave room for
 					// the info panel.
-					PanToPoint(-mapPin.pinX * mapImage.transform.localScale.x, -(mapPin.pinY * mapImage.transform.localScale.x) - 231f);
+					PanToPoint(-mapPin.pinX * mapImage.transform.localScale.x, -(mapPin.pinY * mapImage.transform.localScale.x) - MapPin.INFO_OFFSET_Y);
 				});
 				mapPins.Add(mapPin);
 			}
@@ -184,7 +184,7 @@ namespace ZenroLio {
 			// Needs at least one pin in the chosen list; with initalQRCodeIndex past the end of
 			// qrPins this throws.
 			MapPin startPin = (initalQRCodeIndex >= 0 && initalQRCodeIndex != 99) ? mapPins[initalQRCodeIndex] : mapPins[0];
-			PanToPoint(-startPin.pinX * mapImage.transform.localScale.x, -(startPin.pinY * mapImage.transform.localScale.x) - 231f);
+			PanToPoint(-startPin.pinX * mapImage.transform.localScale.x, -(startPin.pinY * mapImage.transform.localScale.x) - MapPin.INFO_OFFSET_Y);
 
 			// Only the QR and claim modes open the info panel automatically.
 			if(initalQRCodeIndex >= 0) {
