@@ -148,7 +148,7 @@ namespace ZenroLio
 				if (aQR.code == "TTJLR_Unlock_Pack") {
 					continue;
 				}
-				GameObject qrTableEntry = ((Transform)Instantiate(qrTableEntryPrefab, Vector3.zero, Quaternion.identity)).gameObject;
+				GameObject qrTableEntry = Instantiate(qrTableEntryPrefab, Vector3.zero, Quaternion.identity).gameObject;
 				qrTableEntry.transform.SetParent(qrTableEntriesContainer.transform, true);
 				qrTableEntry.transform.localPosition = Vector3.zero;
 				qrTableEntry.transform.localScale = Vector3.one;
