@@ -13,7 +13,7 @@ namespace ZenroLio
 	}
 
 	/// <summary>
-	/// Sets the main camera's field of view from the first aspect range matching the screen.
+	/// Sets the main camera's field of view from the last aspect range matching the screen.
 	/// </summary>
 	public class ZoomToAspect : MonoBehaviour
 	{
