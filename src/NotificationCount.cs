@@ -22,8 +22,8 @@ namespace ZenroLio
 			if (NotificationManager.instance.UnreadCount == lastUnread) return;
 			
 			lastUnread = NotificationManager.instance.UnreadCount;
-			// The badge shows at most 99; above that, lastUnread stays at 99, so the check above
-			// returns early until the count changes.
+			// The badge shows at most 99; above that, lastUnread is held at 99, which never equals
+			// the count, so the check above lets the badge be set again every frame.
 			if (lastUnread > 99) lastUnread = 99;
 			if (lastUnread > 0)
 			{
