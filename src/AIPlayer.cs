@@ -34,7 +34,7 @@ namespace ZenroLio
 
 			// Ten weighted entries: index 0 is chosen 50% of the time, index 1 30% and index 2
 			// 20%. The card needs at least three values.
-			var middleIndexes = new List<int>()
+			var weightedIndexes = new List<int>()
 			{
 				0,
 				0,
@@ -48,10 +48,10 @@ namespace ZenroLio
 				2
 			};
 
-			var randomIndex = middleIndexes[Random.Range(0, middleIndexes.Count)];
-			var middleFasterList = sortedValues[randomIndex];
+			var randomIndex = weightedIndexes[Random.Range(0, weightedIndexes.Count)];
+			var chosenValue = sortedValues[randomIndex];
 
-			categorySelected.Invoke(middleFasterList.category);
+			categorySelected.Invoke(chosenValue.category);
 		}
 	}
 }
