@@ -194,22 +194,22 @@ namespace ZenroLio
                 return;
             }
 
-            GameObject tempCard = cards.First();
-            GameObject bottomCard = cards.Last();
+            GameObject bottomCard = cards.First();
+            GameObject topCard = cards.Last();
 
             // Sets the side the moving card enters from, 15 units out and 5 units nearer in z, so
             // it slides in over the fan.
             float carouselDirection = carouselToLeft ? 15 : -15;
 
-            tempCard.transform.localPosition = new Vector3(bottomCard.transform.localPosition.x + carouselDirection, bottomCard.transform.localPosition.y, bottomCard.transform.localPosition.z - 5f);
-            tempCard.transform.localScale = new Vector3(bottomCard.transform.localScale.x, bottomCard.transform.localScale.y, bottomCard.transform.localScale.z);
+            bottomCard.transform.localPosition = new Vector3(topCard.transform.localPosition.x + carouselDirection, topCard.transform.localPosition.y, topCard.transform.localPosition.z - 5f);
+            bottomCard.transform.localScale = new Vector3(topCard.transform.localScale.x, topCard.transform.localScale.y, topCard.transform.localScale.z);
             // Runs for 0.49 s, just under the 0.5 s refresh below, so the move finishes before
             // PositionForCarousel snaps every card into place.
-            tempCard.transform.DOLocalMove(new Vector3(bottomCard.transform.localPosition.x, bottomCard.transform.localPosition.y, bottomCard.transform.localPosition.z), 0.49f).SetEase(Ease.InOutQuad);
+            bottomCard.transform.DOLocalMove(new Vector3(topCard.transform.localPosition.x, topCard.transform.localPosition.y, topCard.transform.localPosition.z), 0.49f).SetEase(Ease.InOutQuad);
 
             // The old bottom card becomes the new top card.
-            cards.Remove(tempCard);
-            cards.Add(tempCard);
+            cards.Remove(bottomCard);
+            cards.Add(bottomCard);
 
             float offsetToStore = carouselToLeft ? -carouselOffsetX : carouselOffsetX;
 
@@ -227,7 +227,7 @@ namespace ZenroLio
                 Vector3 cardScale = new Vector3(-scale, scale, 1);
                 // The incoming card is left to its own longer tween instead of the quick 0.1 s
                 // one.
-                if (card != tempCard)
+                if (card != bottomCard)
                 {
                     card.transform.DOLocalMove(position, 0.10f).SetEase(Ease.InOutCirc);
                     card.transform.DOScale(cardScale, 0.10f).SetEase(Ease.InOutCirc);
