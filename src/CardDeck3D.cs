@@ -264,7 +264,6 @@ namespace ZenroLio
             }
 
             GameObject topCard = cards.Last();
-            GameObject tempCard = cards.First();
 
             float offsetToStore = carouselToLeft ? -carouselOffsetX : carouselOffsetX;
             float carouselDirection = carouselToLeft ? 15 : -15;
@@ -320,8 +319,7 @@ namespace ZenroLio
                 // its own copy, not the last one.
                 this.Invoke(() =>
                 {
-                    float cardScale = scale;
-                    card.transform.localScale = new Vector3(-cardScale, cardScale, 1);
+                    card.transform.localScale = new Vector3(-scale, scale, 1);
                 }, 0.1f);
             }
             for (int i = 0; i < cards.Count; ++i)
@@ -347,8 +345,7 @@ namespace ZenroLio
                 card.transform.localPosition = new Vector3(card.transform.localPosition.x, newY, bottomOfDeckZ + (cardGapZ * i));
                 this.Invoke(() =>
                 {
-                    float cardScale = scale;
-                    card.transform.localScale = new Vector3(cardScale, cardScale, 1);
+                    card.transform.localScale = new Vector3(scale, scale, 1);
                 }, 0.1f);
             }
             for (int i = 0; i < cards.Count; ++i)
