@@ -115,7 +115,7 @@ namespace ZenroLio
                 cardFlip.SetSortOder(i, true);
                 cardFlip.SetGarageCard(garageCard);
                 Card3D card = cardPrefabInstance.GetComponent<Card3D>();
-                card.GetComponent<Card3D>().SetOwner(playerNum);
+                card.SetOwner(playerNum);
                 // Reads the deck back to front, so deck.cards[0] lands last in the list and
                 // becomes the top card.
                 card.Populate(deck.cards[(deck.cards.Count - (1 + i))]); // make deck is top first
@@ -558,7 +558,7 @@ namespace ZenroLio
             // Drops the opponent's handlers so this card's selections reach only this deck.
             opponentCard.selected.RemoveAllListeners();
             opponentCard.selected.AddListenerOnce(selected.Invoke);
-            opponentCard.GetComponent<Card3D>().SetOwner(playerNum);
+            opponentCard.SetOwner(playerNum);
             opponentCard.GetComponent<CardFlip>().SetSortOder(cards.Count+1, false);
             // worldPositionStays keeps the card where it is on screen while it changes parent.
             opponentCard.transform.SetParent(this.transform,true);
