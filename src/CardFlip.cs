@@ -94,7 +94,7 @@ namespace ZenroLio {
 
       int multiple = MathUtils.FindNearestMultiple( 180, transform.eulerAngles.y, 180 );
 
-      transform.DOLocalRotate( new Vector3( 0, (float)multiple, 0 ), speed, RotateMode.FastBeyond360 )
+      transform.DOLocalRotate( new Vector3( 0, multiple, 0 ), speed, RotateMode.FastBeyond360 )
                .OnStart( OnStartFlip )
                .OnUpdate( OnFlipUpdate ).OnComplete( OnCompleteFlip );
 
