@@ -75,8 +75,8 @@ namespace ZenroLio {
 
     protected virtual void LoadCardJSON() {
       // Only Jaguar chooses its own file; any other brand loads the other data.
-      string path = Resources.Load<TextAsset>( PlayerModel.brand == Brand.JAGUAR ? "Data/jaguarCardData" : "Data/solnoNorCardData" ).text;
-      deckVO = JsonUtility.FromJson<DeckVO>( path );
+      string json = Resources.Load<TextAsset>( PlayerModel.brand == Brand.JAGUAR ? "Data/jaguarCardData" : "Data/solnoNorCardData" ).text;
+      deckVO = JsonUtility.FromJson<DeckVO>( json );
       RemoveLockedCardsFromDeckVO( deckVO );
     }
     
@@ -171,7 +171,7 @@ namespace ZenroLio {
     }
 
     protected virtual void CardWon( Player winner,Player loser,CardStat cardStat ) {
-      Card winnermCard = winner.deck.GetCurrentCard();
+      Card winnerCard = winner.deck.GetCurrentCard();
       Card loserCard = loser.deck.GetCurrentCard();
 
       // Takes the shared cards held from earlier draws too; under the burn rule the loser's card
@@ -182,7 +182,7 @@ namespace ZenroLio {
         winner.deck.AddCard( loserCard );
       }
       
-      winner.deck.MoveToBottom( winnermCard );
+      winner.deck.MoveToBottom( winnerCard );
       loser.deck.RemoveCard( loserCard );
       // Cleared only after the winner has added the shared cards.
       deck.Clear();
