@@ -298,8 +298,8 @@ namespace ZenroLio
 		}
 
         /// <summary>
-        /// CancelInvoke stops pending invokes before the screen is torn down. That keeps queued
-        /// round steps from acting on destroyed decks.
+        /// CancelInvoke stops pending invokes before the screen is torn down. The queued round
+        /// steps are coroutines, stopped by the hide's StopAllCoroutines, so none act on destroyed decks.
         /// </summary>
         void OnBackConfirm()
         {
@@ -431,7 +431,7 @@ namespace ZenroLio
 
             // On a draw, each player's top card goes under the shared pile, the selecting
             // player's first, as GameState adds them. The pile is claimed by the next round's
-            // winner, or passed to the loser under the burn rule.
+            // winner; under the burn rule it stays out of play.
             drawCards.WinCard(selected, false);
             drawCards.WinCard(opponent, false);
             // These delays match HandleWinner. The banner shows for 3.3s, and the camera and card
@@ -534,8 +534,8 @@ namespace ZenroLio
             }
 
             // This collects the pile cards won this round so they can be animated beside the
-            // winning card. The list stays empty under the burn rule, because the pile then goes
-            // to the loser.
+            // winning card. The list stays empty under the burn rule, because the loser's card then
+            // goes to the pile.
             List<Card3D> wonDrawCards = new List<Card3D>();
 
             if (GameState.burnRule)
