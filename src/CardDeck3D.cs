@@ -115,7 +115,7 @@ namespace ZenroLio
                 cardFlip.SetSortOder(i, true);
                 cardFlip.SetGarageCard(garageCard);
                 Card3D card = cardPrefabInstance.GetComponent<Card3D>();
-                card.GetComponent<Card3D>().SetOwner(playerNum);
+                card.SetOwner(playerNum);
                 // Reads the deck back to front, so deck.cards[0] lands last in the list and
                 // becomes the top card.
                 card.Populate(deck.cards[(deck.cards.Count - (1 + i))]); // make deck is top first
@@ -194,22 +194,22 @@ namespace ZenroLio
                 return;
             }
 
-            GameObject tempCard = cards.First();
-            GameObject bottomCard = cards.Last();
+            GameObject bottomCard = cards.First();
+            GameObject topCard = cards.Last();
 
             // Sets the side the moving card enters from, 15 units out and 5 units nearer in z, so
             // it slides in over the fan.
             float carouselDirection = carouselToLeft ? 15 : -15;
 
-            tempCard.transform.localPosition = new Vector3(bottomCard.transform.localPosition.x + carouselDirection, bottomCard.transform.localPosition.y, bottomCard.transform.localPosition.z - 5f);
-            tempCard.transform.localScale = new Vector3(bottomCard.transform.localScale.x, bottomCard.transform.localScale.y, bottomCard.transform.localScale.z);
+            bottomCard.transform.localPosition = new Vector3(topCard.transform.localPosition.x + carouselDirection, topCard.transform.localPosition.y, topCard.transform.localPosition.z - 5f);
+            bottomCard.transform.localScale = new Vector3(topCard.transform.localScale.x, topCard.transform.localScale.y, topCard.transform.localScale.z);
             // Runs for 0.49 s, just under the 0.5 s refresh below, so the move finishes before
             // PositionForCarousel snaps every card into place.
-            tempCard.transform.DOLocalMove(new Vector3(bottomCard.transform.localPosition.x, bottomCard.transform.localPosition.y, bottomCard.transform.localPosition.z), 0.49f).SetEase(Ease.InOutQuad);
+            bottomCard.transform.DOLocalMove(new Vector3(topCard.transform.localPosition.x, topCard.transform.localPosition.y, topCard.transform.localPosition.z), 0.49f).SetEase(Ease.InOutQuad);
 
             // The old bottom card becomes the new top card.
-            cards.Remove(tempCard);
-            cards.Add(tempCard);
+            cards.Remove(bottomCard);
+            cards.Add(bottomCard);
 
             float offsetToStore = carouselToLeft ? -carouselOffsetX : carouselOffsetX;
 
@@ -227,7 +227,7 @@ namespace ZenroLio
                 Vector3 cardScale = new Vector3(-scale, scale, 1);
                 // The incoming card is left to its own longer tween instead of the quick 0.1 s
                 // one.
-                if (card != tempCard)
+                if (card != bottomCard)
                 {
                     card.transform.DOLocalMove(position, 0.10f).SetEase(Ease.InOutCirc);
                     card.transform.DOScale(cardScale, 0.10f).SetEase(Ease.InOutCirc);
@@ -264,7 +264,6 @@ namespace ZenroLio
             }
 
             GameObject topCard = cards.Last();
-            GameObject tempCard = cards.First();
 
             float offsetToStore = carouselToLeft ? -carouselOffsetX : carouselOffsetX;
             float carouselDirection = carouselToLeft ? 15 : -15;
@@ -320,8 +319,7 @@ namespace ZenroLio
                 // its own copy, not the last one.
                 this.Invoke(() =>
                 {
-                    float cardScale = scale;
-                    card.transform.localScale = new Vector3(-cardScale, cardScale, 1);
+                    card.transform.localScale = new Vector3(-scale, scale, 1);
                 }, 0.1f);
             }
             for (int i = 0; i < cards.Count; ++i)
@@ -347,8 +345,7 @@ namespace ZenroLio
                 card.transform.localPosition = new Vector3(card.transform.localPosition.x, newY, bottomOfDeckZ + (cardGapZ * i));
                 this.Invoke(() =>
                 {
-                    float cardScale = scale;
-                    card.transform.localScale = new Vector3(cardScale, cardScale, 1);
+                    card.transform.localScale = new Vector3(scale, scale, 1);
                 }, 0.1f);
             }
             for (int i = 0; i < cards.Count; ++i)
@@ -561,7 +558,7 @@ namespace ZenroLio
             // Drops the opponent's handlers so this card's selections reach only this deck.
             opponentCard.selected.RemoveAllListeners();
             opponentCard.selected.AddListenerOnce(selected.Invoke);
-            opponentCard.GetComponent<Card3D>().SetOwner(playerNum);
+            opponentCard.SetOwner(playerNum);
             opponentCard.GetComponent<CardFlip>().SetSortOder(cards.Count+1, false);
             // worldPositionStays keeps the card where it is on screen while it changes parent.
             opponentCard.transform.SetParent(this.transform,true);
