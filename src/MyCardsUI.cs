@@ -88,7 +88,7 @@ namespace ZenroLio
             androidBackBtn = gameObject.AddComponent<AndroidBackButton>();
 
             List<CardDeck3D> decks = FindObjectsOfType<CardDeck3D>().ToList();
-            // playerNum 0 is taken as the Jaguar deck and 1 as the Mite Rel deck; both must exist
+            // playerNum 0 is taken as the Jaguar deck and 1 as the SolnoNor deck; both must exist
             // in the scene or later calls will fail.
             jagDeck3D = decks.Find(x => x.playerNum == 0);
             solnonorDeck3D = decks.Find(x => x.playerNum == 1);
@@ -164,8 +164,8 @@ namespace ZenroLio
                         // OnSolnoNor leaves it unchanged.
                         clearUnused = false;
 
-                        // A null brand opens on Jaguar; any value other than "jaguar" opens Mite
-                        // Rel.
+                        // A null brand opens on Jaguar; any value other than "jaguar" opens
+                        // SolnoNor.
                         if (showBrand == null || showBrand == "jaguar")
                         {
                             OnJag();

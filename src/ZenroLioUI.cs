@@ -299,7 +299,8 @@ namespace ZenroLio
 
         /// <summary>
         /// CancelInvoke stops pending invokes before the screen is torn down. The queued round
-        /// steps are coroutines, stopped by the hide's StopAllCoroutines, so none act on destroyed decks.
+        /// steps are coroutines, stopped by the hide's StopAllCoroutines, so none act on
+        /// destroyed decks.
         /// </summary>
         void OnBackConfirm()
         {
